@@ -1,0 +1,156 @@
+using CymeTia.Helper;
+using System;
+using System.Globalization;
+using System.IO.Pipes;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Threading;
+
+namespace CymeTia
+{
+    /// <summary>
+    /// App.xaml 的交互逻辑
+    /// </summary>
+    public partial class App : Application
+    {
+        /// <summary>
+        /// 初始化程序集
+        /// </summary>
+        public App()
+        {
+            //单个应用域中绑定异常抓取事件
+            Current.DispatcherUnhandledException += new DispatcherUnhandledExceptionEventHandler(App_DispatcherUnhandledException);
+            TaskScheduler.UnobservedTaskException += new EventHandler<UnobservedTaskExceptionEventArgs>(TaskScheduler_UnobservedTaskException);
+            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
+            //单个应用域中绑定异常抓取事件
+            Current.DispatcherUnhandledException += new DispatcherUnhandledExceptionEventHandler(Current_DispatcherUnhandledException);
+
+            //设置日志
+            LogHelper.SetConfig();
+        }
+
+        /// <summary>
+        /// 全局处理未捕获的异常（UI线程）
+        /// </summary>
+        private void App_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
+        {
+            #region 没处理错误
+            LogHelper.Error(GetType(), "没处理错误_DispatcherUnhandledException", e.Exception);
+            //异常处理完成
+            e.Handled = true;
+            #endregion
+        }
+
+
+        /// <summary>
+        /// Current的DispatcherUnhandledException事件
+        /// </summary>
+        private void Current_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
+        {
+            #region 未处理异常
+            // Both handlers are attached to the same event, so each UI-thread exception is logged
+            // twice; Handled keeps the app running.
+            LogHelper.Error(GetType(), "未处理异常_NotImplementedException", e.Exception);
+            e.Handled = true;
+            #endregion
+        }
+
+
+
+        /// <summary>
+        /// CurrentDomain的UnhandledException事件
+        /// </summary>
+        private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
+        {
+            #region CurrentDomain的UnhandledException事件
+            // ExceptionObject need not be an Exception, so currException may be null.
+            Exception currException = e.ExceptionObject as Exception;
+            LogHelper.Info(GetType(), $"指示公共语言运行时是否即将终止:{e.IsTerminating}");
+            LogHelper.Error(GetType(), "未处理异常_NotImplementedException", currException);
+            #endregion
+        }
+
+        // 未观察任务异常事件
+        private void TaskScheduler_UnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)
+        {
+            // Calling SetObserved first stops .NET 4.0 from ending the process when the faulted
+            // task is finalized, so the logged Observed value is always true.
+            e.SetObserved();
+            LogHelper.Info(GetType(), $"此异常是否已标记为“已观察到”:{e.Observed}");
+            LogHelper.Error(GetType(), "没处理错误_NotImplementedException", e.Exception);
+        }
+
+
+        public static string inPutFilePath = string.Empty;
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            if (!GetMutex())
+            {
+                StartPipeClient();
+                // Exits before base.OnStartup, so this copy never opens a window and sends only
+                // the fixed text, not its arguments.
+                Environment.Exit(0);
+            }
+            else
+            {
+                if (e.Args.Count() > 0)
+                {
+                    // Only the first argument is kept as the record file path.
+                    inPutFilePath = e.Args[0];
+                    StartupUri = new Uri("ShowRecordWindow.xaml", UriKind.Relative);
+                }
+                else
+                    StartupUri = new Uri("MainWindow.xaml", UriKind.Relative);
+                base.OnStartup(e);
+            }
+
+        }
+        /// <summary>
+        /// Kept in a static field so the owned mutex stays referenced and held for the whole run.
+        /// </summary>
+        private static Mutex singleMutex = null;
+
+        public static bool GetMutex()
+        {
+            bool isFisrt;
+            // isFisrt is true only when this call created the named mutex, so only the first
+            // running copy owns it.
+            singleMutex = new Mutex(true, "CymeTia@#$#", out isFisrt);
+            return isFisrt;
+        }
+
+        private void StartPipeClient()
+        {
+            var npc = new NamedPipeClientStream(".", "CymeTia", PipeDirection.InOut);
+            // Connect has no timeout, so this blocks until a server on pipe "CymeTia" accepts the
+            // connection.
+            npc.Connect();
+            try
+            {
+                var sr = new System.IO.StreamWriter(npc);
+                sr.WriteLine("CymeTia");
+                sr.Flush();
+            }
+            finally
+            {
+                npc.Close();
+            }
+        }
+
+        public void InitSysSetting()
+        {
+            string threadCulture = System.Threading.Thread.CurrentThread.CurrentUICulture.Name.ToLower();
+            string[] options = new string[] { "zh-cn", "zh-sg", "zh-tw", "zh-hk", "zh-mo", "ko-kr", "re-it" };
+            // Any other culture, such as "fr-fr", switches this thread to en-US for both culture
+            // and UI culture.
+            if (!options.Contains(threadCulture))
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+                System.Threading.Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+            }
+        }
+    }
+
+}
