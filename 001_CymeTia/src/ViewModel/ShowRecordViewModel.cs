@@ -1,7 +1,7 @@
 using CymeTia.Helper;
 using CymeTia.Model;
 using GalaSoft.MvvmLight;
-using RestSharp.Extensions.MonoHttp;
+using System.Web;
 using System.Collections.Generic;
 using System.IO;
 

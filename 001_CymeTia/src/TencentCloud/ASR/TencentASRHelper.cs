@@ -1,4 +1,4 @@
-using RestSharp.Extensions.MonoHttp;
+using System.Web;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
