@@ -36,10 +36,15 @@ namespace CymeTia.ViewModel
                 {
                     _languageDefn = value;
                     OnPropertyChanged("LanguageDefn");
+                    OnPropertyChanged("CurrentLanguage");
                 }
             }
         }
 
+        /// <summary>
+        /// XAML 绑定用的名字，即 LanguageDefn
+        /// </summary>
+        public UILanguageDefn CurrentLanguage { get { return LanguageDefn; } }
 
     }
 }

@@ -1,5 +1,5 @@
 using CymeTia.Common;
-using CymeTia.Common.MeldeTia;
+using CymeTia.Common.APSla;
 using CymeTia.Helper;
 using CymeTia.Model;
 using CymeTia.Model.Entity.Response;
