@@ -359,7 +359,7 @@ namespace CymeTia.ViewModel
                 Directory.CreateDirectory(CoolMainContent.ElririaLoginUserRecordPath);
         }
         //删除记住的密码
-        private void DeleteRememberPassword()
+        public void DeleteRememberPassword()
         {
             String path = CoolMainContent.ElririaMainPath + @"\user.json";
             if (File.Exists(path))
@@ -368,7 +368,7 @@ namespace CymeTia.ViewModel
             }
         }
 
-        private void RememberPassword(LoginRequest req)
+        public void RememberPassword(LoginRequest req)
         {
             String loginRequestJson = JsonConvert.SerializeObject(req);
 

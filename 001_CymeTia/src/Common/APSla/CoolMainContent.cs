@@ -1,9 +1,11 @@
 using CymeTia.Helper;
 using CymeTia.ViewModel;
 using System;
+using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Windows.Media;
 
 namespace CymeTia.Common.APSla
@@ -80,7 +82,7 @@ namespace CymeTia.Common.APSla
         public static int nBlackCountDownTime { get { return (int)GetDouble("nBlackCountDownTime", 5); } set { SetValue("nBlackCountDownTime", value); } }
 
         public static bool IsPPTLogo { get { return GetBool("IsPPTLogo"); } set { SetValue("IsPPTLogo", value); } }
-        public static string LogoFilePath { get { return RegistryHelper.GetValue("LogoFilePath") ?? string.Empty; } set { RegistryHelper.AddValue("LogoFilePath", value); } }
+        public static string LogoFilePath { get { return RegistryHelper.GetValue("LogoFilePath") ?? string.Empty; } set { SetValue("LogoFilePath", value); } }
 
         public static eScreenModel switchModel { get { return GetModel("switchMode", eScreenModel.Magnifier); } set { SetValue("switchMode", value); } }
         public static eScreenModel switchModelA16 { get { return GetModel("switchModeA16", eScreenModel.Digitallaser); } set { SetValue("switchModeA16", value); } }
@@ -107,9 +109,15 @@ namespace CymeTia.Common.APSla
             return Enum.TryParse(RegistryHelper.GetValue(key), out eScreenModel m) ? m : defaultValue;
         }
 
-        private static void SetValue(string key, object value)
+        /// <summary>
+        /// 设置改变时通知界面（WPF 绑定静态属性用）
+        /// </summary>
+        public static event EventHandler<PropertyChangedEventArgs> StaticPropertyChanged;
+
+        private static void SetValue(string key, object value, [CallerMemberName] string propertyName = null)
         {
             RegistryHelper.AddValue(key, Convert.ToString(value, CultureInfo.InvariantCulture));
+            StaticPropertyChanged?.Invoke(null, new PropertyChangedEventArgs(propertyName));
         }
         #endregion
     }
