@@ -12,7 +12,7 @@ namespace CymeTia.ViewModel
         public string dirPath = string.Empty;
         private string title = string.Empty;
         private List<RecordFileInfo> fileInfoList = new List<RecordFileInfo>();
-        private string zipPassword = "ZIP_PASSWORD_PLACEHOLDER";
+        private string zipPassword = Common.APSla.CoolMainContent.zipPassword;
         public ShowRecordViewModel()
         {
             InitData();
