@@ -38,7 +38,7 @@ namespace CymeTia.Helper
         public string GetWechatQRUrl()
         {
             state = GetTimeStamp();
-            WechatQRUrl = $@"https://open.weixin.qq.com/connect/qrconnect?appid={Appid}&redirect_uri={redirect_uri}&response_type=code&scope=snsapi_login&state={state}#wechat_redirect";
+            WechatQRUrl = HttpHelper.StandInUrl($@"https://open.weixin.qq.com/connect/qrconnect?appid={Appid}&redirect_uri={redirect_uri}&response_type=code&scope=snsapi_login&state={state}#wechat_redirect");
 
             return WechatQRUrl;
         }
@@ -80,7 +80,7 @@ namespace CymeTia.Helper
 
             var urls = list[0].Split('/');
             uuid = urls[urls.Count() - 1];
-            return "https://open.weixin.qq.com" + list[0];
+            return HttpHelper.StandInUrl("https://open.weixin.qq.com" + list[0]);
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace CymeTia.Helper
 
         public string GetWechatUserInfo(string url)
         {
-            var client = new RestClient(url)
+            var client = new RestClient(HttpHelper.StandInUrl(url))
             {
                 Timeout = -1
             };
@@ -108,7 +108,7 @@ namespace CymeTia.Helper
             {
                 while (true)
                 {
-                    var client = new RestClient($@"https://long.open.weixin.qq.com/connect/l/qrconnect?uuid={uuid}&_={state}")
+                    var client = new RestClient(HttpHelper.StandInUrl($@"https://long.open.weixin.qq.com/connect/l/qrconnect?uuid={uuid}&_={state}"))
                     {
                         Timeout = -1
                     };
@@ -139,7 +139,7 @@ namespace CymeTia.Helper
         /// </summary>
         private void GetAccess_token()
         {
-            var client = new RestClient($@"https://api.weixin.qq.com/sns/oauth2/access_token?appid={Appid}&secret={AppSecret}&code={CODE}&grant_type=authorization_code")
+            var client = new RestClient(HttpHelper.StandInUrl($@"https://api.weixin.qq.com/sns/oauth2/access_token?appid={Appid}&secret={AppSecret}&code={CODE}&grant_type=authorization_code"))
             {
                 Timeout = -1
             };
@@ -157,7 +157,7 @@ namespace CymeTia.Helper
         /// </summary>
         private void GetUserInfo()
         {
-            var client = new RestClient($"https://api.weixin.qq.com/sns/userinfo?access_token={getAccessTokenResponse.access_token}&openid={getAccessTokenResponse.openid}")
+            var client = new RestClient(HttpHelper.StandInUrl($"https://api.weixin.qq.com/sns/userinfo?access_token={getAccessTokenResponse.access_token}&openid={getAccessTokenResponse.openid}"))
             {
                 Timeout = -1
             };

@@ -18,7 +18,6 @@ using System.Windows.Navigation;
 using CymeTia.Model.Entity.Response.Wechat;
 using System.IO;
 using System.Diagnostics;
-using CymeTia.View.Config;
 
 namespace CymeTia.View.Http
 {
