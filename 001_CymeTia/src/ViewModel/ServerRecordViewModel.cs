@@ -24,6 +24,7 @@ using System.Windows.Threading;
 using Application = System.Windows.Application;
 using DragDropEffects = System.Windows.DragDropEffects;
 using MessageBox = System.Windows.MessageBox;
+using RecordFileInfo = CymeTia.Model.RecordFileInfo;
 
 namespace CymeTia.ViewModel
 {
@@ -414,7 +415,7 @@ namespace CymeTia.ViewModel
         {
             using (var writer = File.OpenWrite(destPath))
             {
-                var client = new RestClient(url);
+                var client = new RestClient(HttpHelper.StandInUrl(url));
                 var request = new RestRequest();
                 request.ResponseWriter = (responseStream) =>
                 {

@@ -286,7 +286,7 @@ namespace CymeTia.View.Http
                 {
                     // The record folder is packed at compression level 5 with the shared zip
                     // password. This only happens when the folder exists.
-                    ZipHelper.ZipDir(para_zipPathName, zipFilePath, 5, APSla.CoolMainContent.zipPassword);
+                    ZipHelper.ZipDir(para_zipPathName, zipFilePath, 5, Common.APSla.CoolMainContent.zipPassword);
                 }
                 // Copying overwrites any file the user chose to replace. The temporary zip is then
                 // removed.
