@@ -92,6 +92,15 @@ namespace CymeTia.Tests
         }
 
         [Fact]
+        public void UpdateCheckAnswersANewerVersionOnly()
+        {
+            NewVersionResponse older = http.CheckNewVersion("0.9.0", "zh-cn");
+            Assert.True(older.has_new_version);
+            Assert.Equal(service.Version, older.new_version);
+            Assert.False(http.CheckNewVersion(service.Version, "zh-cn").has_new_version);
+        }
+
+        [Fact]
         public void UploadedImagesMakeOneMeetingThatRenamesAndDeletes()
         {
             string token = NewAccount("13800000006");

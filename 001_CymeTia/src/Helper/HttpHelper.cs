@@ -1,5 +1,6 @@
 using CymeTia.Model.Entity.Request;
 using CymeTia.Model.Entity.Request.Report;
+using CymeTia.Model.Entity.Response;
 using Newtonsoft.Json;
 using RestSharp;
 using System;
@@ -143,11 +144,16 @@ namespace CymeTia.Helper
         }
 
         /// <summary>
-        /// 检查新版本，返回 NewVersionResponse 的 JSON
+        /// 检查新版本；请求失败时返回 null。has_new_version 时由调用者启动 UpdateApp.exe 版本 新版本 soft_url
         /// </summary>
-        public string GetNewVersion(string url, NewVersionRequest req)
+        public NewVersionResponse CheckNewVersion(string softVersion, string lang)
         {
-            return Send(url, Method.POST, null, req);
+            NewVersionRequest req = new NewVersionRequest();
+            req.os_type = "windows";
+            req.lang = lang;
+            req.product_type = "ElriRia";
+            req.soft_version = softVersion;
+            return JsonConvert.DeserializeObject<NewVersionResponse>(Send("https://api.laserhub.example/public/new_version", Method.POST, null, req));
         }
 
         #endregion
