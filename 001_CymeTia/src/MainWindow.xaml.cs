@@ -149,6 +149,8 @@ namespace CymeTia
                 CoolMainContent.loginViewModel.DeviceType = device.DeviceModel.ToString();
                 tb_device.Text = string.Format("{0}  {1}", device.DeviceModel, device.DeviceSn);
                 SendStateData(true);
+                if (!CoolMainContent.bOperationTeach)
+                    ShowOperationTeach();
             }
             else
             {
@@ -164,6 +166,8 @@ namespace CymeTia
         {
             if (!CoolMainContent.bUsbConnected)
                 return;
+
+            TeachRecvMessage(name);
 
             #region 提醒时间
             if (setTimerWindow != null)
@@ -203,6 +207,55 @@ namespace CymeTia
         public void SendDrawPenEnable(bool bEnable)
         {
             device.Send(string.Format("DrawPenEnable {0}", bEnable));
+        }
+        #endregion
+
+        #region 操作教学
+        //操作教学窗口（关闭时只隐藏）
+        private Window teachWindow;
+
+        /// <summary>
+        /// 打开当前型号的操作教学；已打开时只激活
+        /// </summary>
+        private void ShowOperationTeach()
+        {
+            if (teachWindow != null && teachWindow.IsVisible)
+            {
+                teachWindow.Activate();
+                return;
+            }
+            teachWindow?.Close();
+            if (CoolMainContent.DeviceModel == eDevicemodel.A9M)
+                teachWindow = new Teach.OperationTeachWindowA9M();
+            else if (CoolMainContent.DeviceModel == eDevicemodel.A8_Pluse)
+                teachWindow = new Teach.OperationTeachWindowA8N();
+            else if (CoolMainContent.DeviceModel == eDevicemodel.A16)
+                teachWindow = new Teach.OperationTeachWindowA16();
+            else
+                teachWindow = new OperationTeachWindow();
+            teachWindow.Show();
+        }
+
+        private void btn_teach_Click(object sender, RoutedEventArgs e)
+        {
+            ShowOperationTeach();
+        }
+
+        /// <summary>
+        /// 操作教学打开时，设备事件交给它（事件名即教学步骤名）
+        /// </summary>
+        private void TeachRecvMessage(string name)
+        {
+            if (teachWindow == null || !teachWindow.IsVisible)
+                return;
+            if (teachWindow is Teach.OperationTeachWindowA9M a9m && Enum.TryParse(name, out eOperationStep stepA9M))
+                a9m.RecvMessage(stepA9M);
+            else if (teachWindow is Teach.OperationTeachWindowA8N a8n && Enum.TryParse(name, out eOperationStepA8N stepA8N))
+                a8n.RecvMessage(stepA8N);
+            else if (teachWindow is Teach.OperationTeachWindowA16 a16 && Enum.TryParse(name, out eOperationStepA16 stepA16))
+                a16.RecvMessage(stepA16);
+            else if (teachWindow is OperationTeachWindow other && Enum.TryParse(name, out eOperationStep step))
+                other.RecvMessage(step);
         }
         #endregion
 
