@@ -109,7 +109,7 @@ namespace CymeTia.Teach
             APSla.CoolMainContent.bDlIsChecked = bLaser;
             APSla.CoolMainContent.bSpotlightIsChecked = bSpot;
             APSla.CoolMainContent.bMagnifierIsChecked = bZoom;
-            APSla.CoolMainContent.switchModelA9 = model;
+            APSla.CoolMainContent.switchModel = model;
         }
 
 
