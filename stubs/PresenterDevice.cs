@@ -1,9 +1,11 @@
 // Stand-in for the USB presenter (the clicker) and its driver. The real device is not here: this
 // class reports one connected device whose serial number and model come from App.config
 // (DeviceSn, DeviceModel), reads the device's button events as text lines (one event name a line,
-// e.g. "PageDown_Click" or "Function_LongPress"; "Disconnect" and "Connect" unplug and plug it) on
-// the loopback TCP port App.config names (DevicePort), and writes what the program sends to the
-// device (state data, pen enable, reminder) back to the connected clients, one line each.
+// e.g. "PageDown_Click" or "Function_LongPress"; the up and down keys report "PageUp_Click",
+// "PageUp_DoubleClick", "PageUp_LongPress" and the same for "PageDown_"; "Disconnect" and "Connect"
+// unplug and plug it) on the loopback TCP port App.config names (DevicePort), and writes what the
+// program sends to the device (state data, pen enable, reminder) back to the connected clients, one
+// line each.
 using System;
 using System.Collections.Generic;
 using System.Configuration;

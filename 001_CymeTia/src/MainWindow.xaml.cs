@@ -8,6 +8,7 @@ using Newtonsoft.Json;
 using System;
 using System.IO;
 using System.IO.Pipes;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
@@ -185,6 +186,17 @@ namespace CymeTia
                 return;
             }
             #endregion
+
+            #region 自定义按键
+            //上键、下键的单击、双击、长按：PageUp_Click、PageUp_DoubleClick、PageUp_LongPress、PageDown_...
+            string[] keyEvent = name.Split('_');
+            if (keyEvent.Length == 2 && (keyEvent[0] == "PageUp" || keyEvent[0] == "PageDown"))
+            {
+                int index = Array.IndexOf(new string[] { "Click", "DoubleClick", "LongPress" }, keyEvent[1]);
+                if (index >= 0)
+                    CustomKeyEvent(keyEvent[0] == "PageUp" ? eCustomKeyType.Up : eCustomKeyType.Down, index);
+            }
+            #endregion
         }
 
         /// <summary>
@@ -203,6 +215,89 @@ namespace CymeTia
         public void SendDrawPenEnable(bool bEnable)
         {
             device.Send(string.Format("DrawPenEnable {0}", bEnable));
+        }
+        #endregion
+
+        #region 自定义按键
+        [DllImport("user32.dll")]
+        private static extern void keybd_event(byte bVk, byte bScan, uint dwFlags, uint dwExtraInfo);
+        private const uint KEYEVENTF_KEYUP = 0x0002;
+        private const int MOUSEEVENTF_WHEEL = 0x0800;
+        private const int WHEEL_DELTA = 120;
+
+        /// <summary>
+        /// 执行按键的自定义功能；未开启自定义按键时按默认翻页
+        /// </summary>
+        /// <param name="type">上键、下键</param>
+        /// <param name="index">0-单击 1-双击 2-长按（与 UpKeyCustom、DownKeyCustom 中的顺序相同）</param>
+        private void CustomKeyEvent(eCustomKeyType type, int index)
+        {
+            eCustomKeyFun fun = eCustomKeyFun.Default;
+            string shortcut = string.Empty;
+            if (CoolMainContent.IsCustomKey)
+            {
+                //"单击,双击,长按"，每项为 功能名:快捷键
+                string[] custom = Helper.RegistryHelper.GetValue(type == eCustomKeyType.Up ? "UpKeyCustom" : "DownKeyCustom").Split(',')[index].Split(':');
+                fun = (eCustomKeyFun)Enum.Parse(typeof(eCustomKeyFun), custom[0]);
+                if (custom.Length > 1)
+                    shortcut = custom[1];
+            }
+
+            switch (fun)
+            {
+                case eCustomKeyFun.Default:
+                    PressKeys(type == eCustomKeyType.Up ? System.Windows.Forms.Keys.PageUp : System.Windows.Forms.Keys.PageDown);
+                    break;
+                case eCustomKeyFun.None:
+                    break;
+                case eCustomKeyFun.BlankScreen:
+                    SettingManager.GetInstance().OpenBlackWindow();
+                    break;
+                case eCustomKeyFun.LastSong:
+                    PressKeys(System.Windows.Forms.Keys.MediaPreviousTrack);
+                    break;
+                case eCustomKeyFun.NextSong:
+                    PressKeys(System.Windows.Forms.Keys.MediaNextTrack);
+                    break;
+                case eCustomKeyFun.Back:
+                    PressKeys(System.Windows.Forms.Keys.BrowserBack);
+                    break;
+                case eCustomKeyFun.Forward:
+                    PressKeys(System.Windows.Forms.Keys.BrowserForward);
+                    break;
+                case eCustomKeyFun.ScrollUp:
+                    WindowsApi.mouse_event(MOUSEEVENTF_WHEEL, 0, 0, WHEEL_DELTA, 0);
+                    break;
+                case eCustomKeyFun.ScrollDown:
+                    WindowsApi.mouse_event(MOUSEEVENTF_WHEEL, 0, 0, -WHEEL_DELTA, 0);
+                    break;
+                case eCustomKeyFun.VolumeDown:
+                    Helper.SimpleSoundControl.VolumeDown();
+                    break;
+                case eCustomKeyFun.VolumeUp:
+                    Helper.SimpleSoundControl.VolumeUp();
+                    break;
+                case eCustomKeyFun.StartDemo:
+                    //从头开始放映
+                    PressKeys(System.Windows.Forms.Keys.F5);
+                    break;
+                case eCustomKeyFun.CustomKey:
+                    //录制的组合键，如 LControlKey+LShiftKey+C
+                    if (!string.IsNullOrEmpty(shortcut))
+                        PressKeys(Array.ConvertAll(shortcut.Split('+'), k => (System.Windows.Forms.Keys)Enum.Parse(typeof(System.Windows.Forms.Keys), k)));
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// 模拟按键：依次按下，再反序弹起
+        /// </summary>
+        private static void PressKeys(params System.Windows.Forms.Keys[] keys)
+        {
+            foreach (System.Windows.Forms.Keys key in keys)
+                keybd_event((byte)key, 0, 0, 0);
+            for (int i = keys.Length - 1; i >= 0; i--)
+                keybd_event((byte)keys[i], 0, KEYEVENTF_KEYUP, 0);
         }
         #endregion
 

@@ -32,4 +32,33 @@ namespace CymeTia.Common
         Digitallaser,
         Magnifier,
     }
+
+    /// <summary>
+    /// 自定义按键：上键、下键
+    /// </summary>
+    public enum eCustomKeyType
+    {
+        Up,
+        Down,
+    }
+
+    /// <summary>
+    /// 自定义按键的功能
+    /// </summary>
+    public enum eCustomKeyFun
+    {
+        Default,
+        None,
+        BlankScreen,
+        LastSong,
+        NextSong,
+        Back,
+        Forward,
+        ScrollUp,
+        ScrollDown,
+        VolumeDown,
+        VolumeUp,
+        StartDemo,
+        CustomKey,
+    }
 }

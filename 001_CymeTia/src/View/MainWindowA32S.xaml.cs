@@ -117,12 +117,12 @@ namespace CymeTia.View
 
         private void cb_customKey_Checked(object sender, RoutedEventArgs e)
         {
-
+            CoolMainContent.IsCustomKey = true;
         }
 
         private void cb_customKey_Unchecked(object sender, RoutedEventArgs e)
         {
-
+            CoolMainContent.IsCustomKey = false;
         }
 
         private void timerReminder_Checked(object sender, RoutedEventArgs e)

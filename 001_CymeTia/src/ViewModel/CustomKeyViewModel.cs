@@ -303,7 +303,7 @@ namespace CymeTia.ViewModel
 			set
 			{
 				this._bSingleClick = value;
-				this.RaisePropertyChanged("bClick");
+				this.RaisePropertyChanged("bSingleClick");
 			}
 		}
 
@@ -966,8 +966,20 @@ namespace CymeTia.ViewModel
 			}
 		}
 
+		/// <summary>
+		/// Writes the three choices back in the form InitData reads, e.g.
+		/// "Default:,None:,CustomKey:LControlKey+C", and sends the new state to the device.
+		/// </summary>
 		public void SaveConfigToRegister() 
 		{
+			string custom = string.Format("{0}:{1},{2}:{3},{4}:{5}",
+				singleClickKey, singleClickKey == eCustomKeyFun.CustomKey ? SingleClickString : "",
+				doubleClickKey, doubleClickKey == eCustomKeyFun.CustomKey ? DoubleClickString : "",
+				pressClickKey, pressClickKey == eCustomKeyFun.CustomKey ? PressClickString : "");
+			RegistryHelper.AddValue(bUpKey ? "UpKeyCustom" : "DownKeyCustom", custom);
+
+			MainWindow mainWindow = (MainWindow)System.Windows.Application.Current.MainWindow;
+			mainWindow.SendStateData(true);
 		}
 	}
 }

@@ -81,6 +81,9 @@ namespace CymeTia.Common.APSla
         /// <summary>黑屏倒计时（分钟）</summary>
         public static int nBlackCountDownTime { get { return (int)GetDouble("nBlackCountDownTime", 5); } set { SetValue("nBlackCountDownTime", value); } }
 
+        /// <summary>自定义按键开关：关闭时上下键按默认翻页</summary>
+        public static bool IsCustomKey { get { return GetBool("IsCustomKey"); } set { SetValue("IsCustomKey", value); } }
+
         public static bool IsPPTLogo { get { return GetBool("IsPPTLogo"); } set { SetValue("IsPPTLogo", value); } }
         public static string LogoFilePath { get { return RegistryHelper.GetValue("LogoFilePath") ?? string.Empty; } set { SetValue("LogoFilePath", value); } }
 
