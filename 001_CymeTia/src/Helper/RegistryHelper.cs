@@ -1,4 +1,5 @@
 using CymeTia.Common;
+using APSla = CymeTia.Common.APSla;
 using CymeTia.ViewModel;
 using System;
 

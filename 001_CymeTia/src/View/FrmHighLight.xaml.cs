@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using CymeTia.Common;
+using APSla = CymeTia.Common.APSla;
 using CymeTia.Helper.Screen;
 
 namespace CymeTia.View
@@ -103,7 +104,7 @@ namespace CymeTia.View
         /// 新按键处理
         /// </summary>
         /// <param name="param"></param>
-        /// <param name="flag">1-按下 0-弹起</param>
+        /// <param name="flag">0-按下 1-弹起</param>
         /// <param name="handle">是否拦截消息继续通知后续程序</param>
         private void NewKeyPress(KeyboardHook.HookStruct param, int flag, out bool handle)
         {

@@ -60,6 +60,13 @@ namespace CymeTia.Common.APSla
         /// <summary>激光大小</summary>
         public static double lSize { get { return GetDouble("lSize", 40); } set { SetValue("lSize", value); } }
 
+        /// <summary>标记笔颜色</summary>
+        public static Color PenColor { get { return (Color)ColorConverter.ConvertFromString(RegistryHelper.GetValue("PenColor", "#FFFF0000")); } }
+        /// <summary>标记笔粗细</summary>
+        public static double PenWidth { get { return GetDouble("PenWidth", 3); } }
+        /// <summary>双击功能键切换到设备的实体激光</summary>
+        public static bool IsPhysicalLaser { get { return GetBool("IsPhysicalLaser"); } set { SetValue("IsPhysicalLaser", value); } }
+
         /// <summary>放大镜大小</summary>
         public static int pSize { get { return (int)GetDouble("pSize", 300); } set { SetValue("pSize", value); } }
         public static int MagnifierZoomSize { get { return (int)GetDouble("MagnifierZoomSize", 2); } set { SetValue("MagnifierZoomSize", value); } }
