@@ -3,6 +3,7 @@ using CymeTia.Common.APSla;
 using CymeTia.Model.Entity.Request;
 using CymeTia.View;
 using CymeTia.View.Http;
+using CymeTia.View.Msg;
 using CymeTia.ViewModel;
 using Newtonsoft.Json;
 using System;
@@ -185,6 +186,10 @@ namespace CymeTia
                 return;
             }
             #endregion
+
+            #region 演示功能
+            ScreenFunction_KeyEvent(name);
+            #endregion
         }
 
         /// <summary>
@@ -203,6 +208,244 @@ namespace CymeTia
         public void SendDrawPenEnable(bool bEnable)
         {
             device.Send(string.Format("DrawPenEnable {0}", bEnable));
+        }
+        #endregion
+
+        #region 演示功能：激光笔、聚光灯、放大镜、标记笔、遮屏
+        /// <summary>
+        /// 设备按键打开、缩放、关闭当前功能的遮罩窗口（按键含义见操作教学）
+        /// </summary>
+        private void ScreenFunction_KeyEvent(string name)
+        {
+            SettingManager manager = SettingManager.GetInstance();
+            // A16、A8N 长按下翻页缩小、长按上翻页放大，其余型号相反
+            bool bReverse = CoolMainContent.DeviceModel == eDevicemodel.A16 || CoolMainContent.DeviceModel == eDevicemodel.A8_Pluse;
+            switch (name)
+            {
+                //单触/长触功能键：开启当前功能，已开启时关闭
+                case "Function_Touch":
+                case "Function_LongTouch":
+                    if (CoolMainContent.screenModel != eScreenModel.None)
+                        CloseScreenFunction();
+                    else
+                        OpenScreenFunction(GetSwitchModel());
+                    break;
+                //按功能键：切换到下一个功能
+                case "Function_Press":
+                    {
+                        eScreenModel model = NextSwitchModel(GetSwitchModel());
+                        SetSwitchModel(model);
+                        if (CoolMainContent.screenModel != eScreenModel.None)
+                            OpenScreenFunction(model);
+                        ShowMouseMode.Show(this, CommonViewModel.Current.LanguageDefn.GetTextValue("Text_Mode_" + model));
+                        break;
+                    }
+                //长按上/下翻页：放大、缩小
+                case "Function_LongPressPageDown":
+                    ScreenFunctionZoom(!bReverse);
+                    break;
+                case "Function_LongPressPageUp":
+                    ScreenFunctionZoom(bReverse);
+                    break;
+                //标记笔
+                case "Function_LongPress":
+                    if (manager.GetDrawingWindoeCount() > 0)
+                        ClosePen();
+                    else
+                        OpenPen(true);
+                    break;
+                case "Function_OpenPen":
+                case "Function_DoubleClickOpenPen":
+                    OpenPen(name == "Function_OpenPen");
+                    break;
+                case "Function_ClosePen":
+                    ClosePen();
+                    break;
+                //A8N、A16 的功能键
+                case "Function_OpenLaser":
+                    OpenScreenFunction(eScreenModel.Digitallaser);
+                    break;
+                case "Function_OpenMagnifier":
+                    OpenScreenFunction(CoolMainContent.DeviceModel == eDevicemodel.A16 ? eScreenModel.Magnifier : GetSwitchModel());
+                    break;
+                case "Function_DoubleClickOpenSpot":
+                    OpenScreenFunction(eScreenModel.Spotlight);
+                    break;
+                case "Function_DoubleSwitch":
+                    {
+                        //放大镜与聚光灯互换
+                        eScreenModel model = GetSwitchModel() == eScreenModel.Spotlight ? eScreenModel.Magnifier : eScreenModel.Spotlight;
+                        SetSwitchModel(model);
+                        if (CoolMainContent.screenModel != eScreenModel.None)
+                            OpenScreenFunction(model);
+                        ShowMouseMode.Show(this, CommonViewModel.Current.LanguageDefn.GetTextValue("Text_Mode_" + model));
+                        break;
+                    }
+                case "Function_CloseLaser":
+                case "Function_CloseSpot":
+                    CloseScreenFunction();
+                    break;
+                //空中鼠标
+                case "Function_FlyMouse":
+                    CoolMainContent.bFlyMouse = true;
+                    break;
+                case "Function_CloseFlyMouse":
+                    CoolMainContent.bFlyMouse = false;
+                    break;
+                //双触功能键：切换到设备的实体激光
+                case "Function_DoubleTouch":
+                    if (!CoolMainContent.IsPhysicalLaser && PhysicalLaserMsg.Show(this) == true)
+                        CoolMainContent.IsPhysicalLaser = true;
+                    if (CoolMainContent.IsPhysicalLaser)
+                        CloseScreenFunction();
+                    break;
+                //遮屏
+                case "BlankScreen":
+                    if (manager.GetBlackWindoeCount() > 0)
+                        manager.CloseBlackWindow();
+                    else
+                        manager.OpenBlackWindow();
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// 功能键当前选中的功能（按型号存于设置）
+        /// </summary>
+        private eScreenModel GetSwitchModel()
+        {
+            switch (CoolMainContent.DeviceModel)
+            {
+                case eDevicemodel.A9:
+                case eDevicemodel.A9M:
+                case eDevicemodel.A9Pro:
+                    return CoolMainContent.switchModelA9;
+                case eDevicemodel.A16:
+                    return CoolMainContent.switchModelA16;
+                default:
+                    return CoolMainContent.switchModel;
+            }
+        }
+
+        private void SetSwitchModel(eScreenModel model)
+        {
+            switch (CoolMainContent.DeviceModel)
+            {
+                case eDevicemodel.A9:
+                case eDevicemodel.A9M:
+                case eDevicemodel.A9Pro:
+                    CoolMainContent.switchModelA9 = model;
+                    break;
+                case eDevicemodel.A16:
+                    CoolMainContent.switchModelA16 = model;
+                    break;
+                default:
+                    CoolMainContent.switchModel = model;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// 下一个已启用的功能：数字激光、聚光灯、放大镜依次循环
+        /// </summary>
+        private eScreenModel NextSwitchModel(eScreenModel model)
+        {
+            eScreenModel[] order = { eScreenModel.Digitallaser, eScreenModel.Spotlight, eScreenModel.Magnifier };
+            int index = Array.IndexOf(order, model);
+            for (int i = 1; i <= order.Length; i++)
+            {
+                eScreenModel next = order[(index + i + order.Length) % order.Length];
+                if (IsFunctionEnabled(next))
+                    return next;
+            }
+            return model;
+        }
+
+        private bool IsFunctionEnabled(eScreenModel model)
+        {
+            switch (model)
+            {
+                case eScreenModel.Digitallaser: return CoolMainContent.bDlIsChecked;
+                case eScreenModel.Spotlight: return CoolMainContent.bSpotlightIsChecked;
+                case eScreenModel.Magnifier: return CoolMainContent.bMagnifierIsChecked;
+                default: return false;
+            }
+        }
+
+        /// <summary>
+        /// 打开功能的遮罩窗口（先关闭已打开的）
+        /// </summary>
+        private void OpenScreenFunction(eScreenModel model)
+        {
+            CloseScreenFunction();
+            if (!IsFunctionEnabled(model))
+                return;
+            switch (model)
+            {
+                case eScreenModel.Digitallaser:
+                    SettingManager.GetInstance().OpenLaserWindow();
+                    break;
+                case eScreenModel.Spotlight:
+                    SettingManager.GetInstance().OpenFrmHighLight();
+                    break;
+                case eScreenModel.Magnifier:
+                    SettingManager.GetInstance().OpenFrmZoom();
+                    break;
+            }
+            CoolMainContent.screenModel = model;
+        }
+
+        private void CloseScreenFunction()
+        {
+            switch (CoolMainContent.screenModel)
+            {
+                case eScreenModel.Digitallaser:
+                    SettingManager.GetInstance().CloseLaserWindow();
+                    break;
+                case eScreenModel.Spotlight:
+                    SettingManager.GetInstance().CloseFrmHighLight();
+                    break;
+                case eScreenModel.Magnifier:
+                    SettingManager.GetInstance().CloseFrmZoom();
+                    break;
+            }
+            CoolMainContent.screenModel = eScreenModel.None;
+        }
+
+        /// <summary>
+        /// 放大（true）或缩小当前功能
+        /// </summary>
+        private void ScreenFunctionZoom(bool bPlus)
+        {
+            SettingManager manager = SettingManager.GetInstance();
+            switch (CoolMainContent.screenModel)
+            {
+                case eScreenModel.Digitallaser:
+                    if (bPlus) manager.LaserXWindowPlus(); else manager.LaserXWindowMinus();
+                    break;
+                case eScreenModel.Spotlight:
+                    if (bPlus) manager.ShotWindowPlus(); else manager.ShotWindowMinus();
+                    break;
+                case eScreenModel.Magnifier:
+                    if (bPlus) manager.ZoomWindowPlus(); else manager.ZoomWindowMinus();
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// 打开标记笔；bDown 为 true 时由设备长按画线
+        /// </summary>
+        private void OpenPen(bool bDown)
+        {
+            CloseScreenFunction();
+            SettingManager.GetInstance().OpenDrawWindow(bDown);
+            SendDrawPenEnable(true);
+        }
+
+        private void ClosePen()
+        {
+            SettingManager.GetInstance().CloseDrawWindow();
+            SendDrawPenEnable(false);
         }
         #endregion
 

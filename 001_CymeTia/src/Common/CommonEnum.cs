@@ -31,5 +31,6 @@ namespace CymeTia.Common
         None,
         Digitallaser,
         Magnifier,
+        Spotlight,
     }
 }
