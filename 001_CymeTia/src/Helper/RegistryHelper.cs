@@ -1,6 +1,7 @@
 using CymeTia.Common;
 using APSla = CymeTia.Common.APSla;
 using CymeTia.ViewModel;
+using APSla = CymeTia.Common.APSla;
 using System;
 
 namespace CymeTia.Helper
