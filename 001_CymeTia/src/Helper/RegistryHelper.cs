@@ -1,5 +1,4 @@
 using CymeTia.Common;
-using APSla = CymeTia.Common.APSla;
 using CymeTia.ViewModel;
 using APSla = CymeTia.Common.APSla;
 using System;
