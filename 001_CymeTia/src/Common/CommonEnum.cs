@@ -31,6 +31,7 @@ namespace CymeTia.Common
         None,
         Digitallaser,
         Magnifier,
+        Spotlight,
     }
 
     /// <summary>
