@@ -635,7 +635,18 @@ namespace CymeTia.View.Http
         #region 导出语音和文字
         private void btn_exportVoice_Click(object sender, RoutedEventArgs e)
         {
-
+            if (vm.bSelectItemIWithVoice == false)
+            {
+                TimerMessageBox.Show(this, "此记录没有语音.");
+                return;
+            }
+            System.Windows.Forms.SaveFileDialog saveFileDialog = new System.Windows.Forms.SaveFileDialog();
+            saveFileDialog.Filter = "(*.wav)|*.wav";
+            saveFileDialog.FileName = DateTime.Now.ToString("yyyyMMddHHmm") + ".wav";
+            if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            {
+                File.Copy(vm.SelectIteVoiceFilePath, saveFileDialog.FileName, true);
+            }
         }
 
         private void btn_exportText_Click(object sender, RoutedEventArgs e)
