@@ -30,6 +30,8 @@ namespace CymeTia
         private SetTimerWindow setTimerWindow;
         //提醒倒计时
         private DispatcherTimer reminderTimer;
+        //会议记录
+        private readonly Helper.MeetRecorder meetRecorder = new Helper.MeetRecorder();
         #endregion
 
         public MainWindow()
@@ -184,6 +186,15 @@ namespace CymeTia
                 ShowTimerWindow();
                 return;
             }
+            #endregion
+
+            #region 会议记录
+            if (name == "Meeting_Start")
+                meetRecorder.Start();
+            else if (name == "Meeting_Stop")
+                meetRecorder.Stop();
+            else if (name == "PageUp_Click" || name == "PageDown_Click")
+                meetRecorder.PageTurn();
             #endregion
         }
 

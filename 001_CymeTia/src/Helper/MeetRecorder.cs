@@ -40,7 +40,7 @@ namespace CymeTia.Helper
             // 先截第一页，动画窗口不进截屏
             Capture(folder);
             Application.Current.Dispatcher.BeginInvoke(new Action(() => new StartMeetAnimation().Show()));
-            if (WaveIn.DeviceCount > 0)
+            if (WaveInEvent.DeviceCount > 0)
             {
                 waveIn = new WaveInEvent { WaveFormat = new WaveFormat(16000, 16, 1) };
                 WaveFileWriter w = new WaveFileWriter(Path.Combine(folder, "voice", "voice.wav"), waveIn.WaveFormat);
