@@ -1,5 +1,6 @@
 using CymeTia.Common;
 using CymeTia.ViewModel;
+using APSla = CymeTia.Common.APSla;
 using System;
 
 namespace CymeTia.Helper

@@ -1,4 +1,5 @@
 using CymeTia.Common;
+using APSla = CymeTia.Common.APSla;
 using CymeTia.View.Msg;
 using CymeTia.ViewModel;
 using System.Windows;
@@ -108,7 +109,7 @@ namespace CymeTia.Teach
             APSla.CoolMainContent.bDlIsChecked = bLaser;
             APSla.CoolMainContent.bSpotlightIsChecked = bSpot;
             APSla.CoolMainContent.bMagnifierIsChecked = bZoom;
-            APSla.CoolMainContent.switchModelA9 = model;
+            APSla.CoolMainContent.switchModel = model;
         }
 
 
