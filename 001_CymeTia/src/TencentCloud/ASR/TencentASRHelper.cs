@@ -46,7 +46,7 @@ namespace CymeTia.TencentCloud.ASR
             var encrypt = ToHMacSha1(url, SECRET_KEY);
 
             var encode = PercentEncode(encrypt);
-            url = "wss://" + url + "&signature=" + encode;
+            url = Helper.HttpHelper.StandInUrl("wss://" + url + "&signature=" + encode);
 
             web = new WebSocket(url);
             web.Opened += new EventHandler(Web_Opened);
