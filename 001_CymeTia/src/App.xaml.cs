@@ -1,4 +1,6 @@
 using CymeTia.Helper;
+using CymeTia.Langs.Localization;
+using CymeTia.ViewModel;
 using System;
 using System.Globalization;
 using System.IO.Pipes;
@@ -95,6 +97,8 @@ namespace CymeTia
             }
             else
             {
+                InitSysSetting();
+                InitLanguage();
                 if (e.Args.Count() > 0)
                 {
                     // Only the first argument is kept as the record file path.
@@ -150,6 +154,19 @@ namespace CymeTia
                 System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
                 System.Threading.Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
             }
+        }
+
+        /// <summary>
+        /// 界面语言：设置 Language，没有时按界面区域（中文 zh_cn，其余 en_us）
+        /// </summary>
+        public void InitLanguage()
+        {
+            // language is set before the registry is first read: a first start writes it there.
+            CommonViewModel.Current.language = Thread.CurrentThread.CurrentUICulture.Name.ToLower().StartsWith("zh") ? "zh_cn" : "en_us";
+            string language = RegistryHelper.GetValue("Language");
+            if (!string.IsNullOrEmpty(language))
+                CommonViewModel.Current.language = language;
+            CommonViewModel.Current.LanguageDefn = new UILanguageDefn(CommonViewModel.Current.language);
         }
     }
 

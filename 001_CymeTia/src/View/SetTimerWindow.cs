@@ -1,4 +1,5 @@
 using CymeTia.Common;
+using APSla = CymeTia.Common.APSla;
 using System;
 using System.Windows;
 using System.Windows.Media.Imaging;
