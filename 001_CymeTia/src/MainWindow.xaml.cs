@@ -53,6 +53,7 @@ namespace CymeTia
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
+            CheckNewVersion();
             //记住的账号自动登录
             string path = CoolMainContent.ElririaMainPath + @"\user.json";
             if (File.Exists(path))
@@ -66,6 +67,29 @@ namespace CymeTia
         {
             Application.Current.Shutdown();
         }
+
+        #region 升级
+        /// <summary>
+        /// 开启自动升级时检查新版本，有新版本时启动 UpdateApp 并退出
+        /// </summary>
+        private void CheckNewVersion()
+        {
+            if (!CoolMainContent.IsAutoUpdate)
+                return;
+            new Thread(() =>
+            {
+                var resp = Helper.HttpHelper.GetInstance().CheckNewVersion(CoolMainContent.Version, CommonViewModel.Current.language);
+                if (resp == null || !resp.has_new_version)
+                    return;
+                Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    System.Diagnostics.Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpdateApp.exe"),
+                        string.Format("{0} {1} {2}", CoolMainContent.Version, resp.new_version, resp.soft_url));
+                    Application.Current.Shutdown();
+                }));
+            }) { IsBackground = true }.Start();
+        }
+        #endregion
 
         #region 单实例：第二个程序通过管道唤醒
         private void StartPipeServer()

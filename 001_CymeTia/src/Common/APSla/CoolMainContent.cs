@@ -98,6 +98,8 @@ namespace CymeTia.Common.APSla
         public static eScreenModel switchModelA16 { get { return GetModel("switchModeA16", eScreenModel.Digitallaser); } set { SetValue("switchModeA16", value); } }
         public static eScreenModel switchModelA9 { get { return GetModel("switchModelA9", eScreenModel.Digitallaser); } set { SetValue("switchModelA9", value); } }
 
+        public static bool IsAutoUpdate { get { return GetBool("IsAutoUpdate"); } set { SetValue("IsAutoUpdate", value); } }
+
         /// <summary>是否已完成操作教学</summary>
         public static bool bOperationTeach { get { return GetBool("bOperationTeach"); } set { SetValue("bOperationTeach", value); } }
         #endregion
