@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Windows.Media.Imaging;
 
@@ -50,18 +49,7 @@ namespace CymeTia.Common
         /// </summary>
         public static BitmapImage BitmapToBitmapImage(Bitmap bitmap)
         {
-            using (MemoryStream ms = new MemoryStream())
-            {
-                bitmap.Save(ms, ImageFormat.Png);
-                ms.Position = 0;
-                BitmapImage image = new BitmapImage();
-                image.BeginInit();
-                image.CacheOption = BitmapCacheOption.OnLoad;
-                image.StreamSource = ms;
-                image.EndInit();
-                image.Freeze();
-                return image;
-            }
+            return View.FrmBlurWindow.BitmapToBitmapImage(bitmap);
         }
     }
 }
