@@ -1,4 +1,4 @@
-using System.Web;
+using System.Net;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -86,7 +86,7 @@ namespace CymeTia.TencentCloud.ASR
 
         private static string UpperCaseUrlEncode(string s)
         {
-            char[] temp = HttpUtility.UrlEncode(s).ToCharArray();
+            char[] temp = WebUtility.UrlEncode(s).ToCharArray();
             for (int i = 0; i < temp.Length - 2; i++)
             {
                 if (temp[i] == '%')
