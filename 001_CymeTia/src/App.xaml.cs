@@ -97,6 +97,7 @@ namespace CymeTia
             }
             else
             {
+                StartPipeServer();
                 InitSysSetting();
                 InitLanguage();
                 if (e.Args.Count() > 0)
@@ -141,6 +142,34 @@ namespace CymeTia
             {
                 npc.Close();
             }
+        }
+
+        /// <summary>
+        /// 第一个程序的管道服务：后来的程序连接时把主窗口带到前面
+        /// </summary>
+        private void StartPipeServer()
+        {
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    using (var server = new NamedPipeServerStream("CymeTia", PipeDirection.InOut))
+                    {
+                        server.WaitForConnection();
+                        new System.IO.StreamReader(server).ReadLine();
+                        Dispatcher.BeginInvoke(new Action(() =>
+                        {
+                            Window window = Current.MainWindow;
+                            if (window == null)
+                                return;
+                            window.Show();
+                            if (window.WindowState == WindowState.Minimized)
+                                window.WindowState = WindowState.Normal;
+                            window.Activate();
+                        }));
+                    }
+                }
+            }) { IsBackground = true }.Start();
         }
 
         public void InitSysSetting()

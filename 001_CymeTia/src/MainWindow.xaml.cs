@@ -8,7 +8,6 @@ using CymeTia.ViewModel;
 using Newtonsoft.Json;
 using System;
 using System.IO;
-using System.IO.Pipes;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
@@ -42,7 +41,6 @@ namespace CymeTia
             Directory.CreateDirectory(CoolMainContent.ElririaMainPath);
             CoolMainContent.loginViewModel = new LoginViewModel();
 
-            StartPipeServer();
 
             device.ConnectChanged += b => Dispatcher.BeginInvoke(new Action(() => Device_ConnectChanged(b)));
             device.KeyEvent += name => Dispatcher.BeginInvoke(new Action(() => Device_KeyEvent(name)));
@@ -65,7 +63,8 @@ namespace CymeTia
 
         private void Window_Closed(object sender, EventArgs e)
         {
-            Application.Current.Shutdown();
+            //后台线程仍在运行，结束整个进程以释放单实例互斥
+            Environment.Exit(0);
         }
 
         #region 升级
@@ -83,34 +82,11 @@ namespace CymeTia
                     return;
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    System.Diagnostics.Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpdateApp.exe"),
-                        string.Format("{0} {1} {2}", CoolMainContent.Version, resp.new_version, resp.soft_url));
-                    Application.Current.Shutdown();
+                    //UpdateApp 以工作目录为程序目录
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpdateApp.exe"),
+                        string.Format("{0} {1} {2}", CoolMainContent.Version, resp.new_version, resp.soft_url)) { WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory });
+                    Environment.Exit(0);
                 }));
-            }) { IsBackground = true }.Start();
-        }
-        #endregion
-
-        #region 单实例：第二个程序通过管道唤醒
-        private void StartPipeServer()
-        {
-            new Thread(() =>
-            {
-                while (true)
-                {
-                    using (var server = new NamedPipeServerStream("CymeTia", PipeDirection.InOut))
-                    {
-                        server.WaitForConnection();
-                        new StreamReader(server).ReadLine();
-                        Dispatcher.BeginInvoke(new Action(() =>
-                        {
-                            Show();
-                            if (WindowState == WindowState.Minimized)
-                                WindowState = WindowState.Normal;
-                            Activate();
-                        }));
-                    }
-                }
             }) { IsBackground = true }.Start();
         }
         #endregion
@@ -124,6 +100,7 @@ namespace CymeTia
                     settingWindow = new MainWindowA32S();
                 else
                     settingWindow = new MainWindowA9S();
+                settingWindow.Closed += (s, a) => settingWindow = null;
             }
             settingWindow.Show();
             settingWindow.Activate();
@@ -248,9 +225,9 @@ namespace CymeTia
         /// </summary>
         public void SendStateData(bool bConnect)
         {
-            device.Send(string.Format("StateData {0} UpKeyCustom={1} DownKeyCustom={2} IsReminder={3} nReminderTime={4}",
+            device.Send(string.Format("StateData {0} UpKeyCustom={1} DownKeyCustom={2} IsReminder={3} nReminderTime={4} IsScreenAlway={5}",
                 bConnect, Helper.RegistryHelper.GetValue("UpKeyCustom"), Helper.RegistryHelper.GetValue("DownKeyCustom"),
-                CoolMainContent.IsReminder, CoolMainContent.nReminderTime));
+                CoolMainContent.IsReminder, CoolMainContent.nReminderTime, CoolMainContent.IsScreenAlway));
         }
 
         /// <summary>

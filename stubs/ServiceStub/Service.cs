@@ -243,7 +243,9 @@ namespace ServiceStub
         {
             JObject r = StandInServer.ReadJson(ctx);
             bool newer = System.Version.TryParse(r.Value<string>("soft_version") ?? "", out System.Version have)
-                && System.Version.TryParse(Version, out System.Version latest) && latest > have;
+                && System.Version.TryParse(Version, out System.Version latest) && latest > have
+                // Only a package that can be served is offered.
+                && File.Exists(PackagePath);
             StandInServer.WriteJson(ctx, 200, new
             {
                 has_new_version = newer,

@@ -92,8 +92,11 @@ namespace CymeTia.Tests
         }
 
         [Fact]
-        public void UpdateCheckAnswersANewerVersionOnly()
+        public void UpdateCheckAnswersANewerVersionWithAPackageOnly()
         {
+            service.PackagePath = null;
+            Assert.False(http.CheckNewVersion("0.9.0", "zh-cn").has_new_version);
+            service.PackagePath = Path.GetTempFileName();
             NewVersionResponse older = http.CheckNewVersion("0.9.0", "zh-cn");
             Assert.True(older.has_new_version);
             Assert.Equal(service.Version, older.new_version);

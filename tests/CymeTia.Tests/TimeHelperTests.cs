@@ -9,6 +9,7 @@ namespace CymeTia.Tests
         public void SecondsShowAsMinutesAndSeconds()
         {
             Assert.Equal("01:05", TimeHelper.Second2MinuteSecond(65));
+            Assert.Equal("90:00", TimeHelper.Second2MinuteSecond(5400));
         }
     }
 }

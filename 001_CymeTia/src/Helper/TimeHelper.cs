@@ -7,7 +7,7 @@ namespace CymeTia.Helper
     {
         public static string Second2MinuteSecond(int sec)
         {
-            return TimeSpan.FromSeconds(sec).ToString(@"mm\:ss");
+            return string.Format("{0:00}:{1:00}", sec / 60, sec % 60);
         }
 
         private string Second2hms(long duration)

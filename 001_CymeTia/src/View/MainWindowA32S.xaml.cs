@@ -136,14 +136,15 @@ namespace CymeTia.View
 
         private void cb_ScreenAlay_Checked(object sender, RoutedEventArgs e)
         {
-            // Checked and Unchecked make the same call with false. The new check state is not
-            // passed.
+            // Checked and Unchecked make the same call with false; the state goes as IsScreenAlway.
+            CoolMainContent.IsScreenAlway = true;
             MainWindow mainWin = (MainWindow)Application.Current.MainWindow;
             mainWin.SendStateData(false);
         }
 
         private void cb_ScreenAlay_Unchecked(object sender, RoutedEventArgs e)
         {
+            CoolMainContent.IsScreenAlway = false;
             MainWindow mainWin = (MainWindow)Application.Current.MainWindow;
             mainWin.SendStateData(false);
         }

@@ -245,12 +245,14 @@ namespace CymeTia.View
 
         private void cb_ScreenAlay_Checked(object sender, RoutedEventArgs e)
         {
+            CoolMainContent.IsScreenAlway = true;
             MainWindow mainWindow = (MainWindow)Application.Current.MainWindow;
             mainWindow.SendStateData(false);
         }
 
         private void cb_ScreenAlay_Unchecked(object sender, RoutedEventArgs e)
         {
+            CoolMainContent.IsScreenAlway = false;
             MainWindow mainWindow = (MainWindow)Application.Current.MainWindow;
             mainWindow.SendStateData(false);
         }

@@ -81,6 +81,8 @@ namespace CymeTia.Common.APSla
         /// <summary>聚光灯背景虚化</summary>
         public static bool bgVirtual { get { return GetBool("bgVirtual"); } set { SetValue("bgVirtual", value); } }
 
+        /// <summary>屏幕显示</summary>
+        public static bool IsScreenAlway { get { return GetBool("IsScreenAlway"); } set { SetValue("IsScreenAlway", value); } }
         public static bool IsReminder { get { return GetBool("IsReminder"); } set { SetValue("IsReminder", value); } }
         /// <summary>提醒时间（分钟）</summary>
         public static int nReminderTime { get { return (int)GetDouble("nReminderTime", 10); } set { SetValue("nReminderTime", value); } }

@@ -408,6 +408,7 @@ namespace CymeTia.View.Http
                 }
 
                 vm.bAllSelect = false;
+                MeetRecordManagement.GetInstance().SaveToDB();
 
                 progressBar.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(delegate
                 {

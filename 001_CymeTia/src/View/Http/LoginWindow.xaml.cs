@@ -375,6 +375,7 @@ namespace CymeTia.View.Http
                             CoolMainContent.loginViewModel.userInfoResponse.access_token = resultObj.access_token;
                             CoolMainContent.loginViewModel.userInfoResponse.refresh_token = resultObj.refresh_token;
                             CoolMainContent.loginViewModel.userInfoResponse.user_info = resultObj.user_info;
+                            CoolMainContent.UserName = CoolMainContent.loginViewModel.UserName = resultObj.user_info.phone;
 
                             // This shows used and total space as "used/total". For example,
                             // used_space 120 and space_size 500 give "120/500".

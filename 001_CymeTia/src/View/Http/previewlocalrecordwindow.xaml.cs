@@ -124,7 +124,16 @@ namespace CymeTia.View.Http
                     tb_subtitle.Text = TranclateTextResultList[i].voice_text_str;
                     //自动定位到选中文本的SelectIndex
                     ShowText_listbox.SelectedIndex = i;
+                }
+            }
+
+            //图片跟随录音：定位到拍摄时间不晚于播放位置的最后一张
+            for (int i = vm.FileInfoList.Count - 1; i >= 0; i--)
+            {
+                if (vm.FileInfoList[i].time_stamp <= timeline.Value)
+                {
                     imageListbox.SelectedIndex = i;
+                    break;
                 }
             }
         }
