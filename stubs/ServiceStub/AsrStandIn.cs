@@ -1,7 +1,8 @@
 // Stand-in for the speech-recognition service (asr.cloud.tencent.com: real-time recognition over a
 // WebSocket at /asr/v2/<appid>) that TencentASRHelper talks to. It checks the request's signature
 // (HMAC-SHA1 of the URL without scheme, keyed with the secret key it is given) and refuses a wrong
-// one, answers the opening handshake, then reads the 16 kHz 16-bit mono PCM it is sent: each
+// one, a timestamp more than five minutes off the current UTC time and an expiry that has passed,
+// answers the opening handshake, then reads the 16 kHz 16-bit mono PCM it is sent: each
 // stretch of sound between pauses is one sentence (slice_type 0 when it starts, 2 when it ends),
 // its times computed from the samples. No real recognition is to be had here, so a sentence's text
 // is plain. On {"type": "end"} it sends the final message and closes.
@@ -46,6 +47,13 @@ namespace ServiceStub
                     StandInServer.WriteJson(ctx, 403, new { code = 4002, message = "signature check failed" });
                     return true;
                 }
+            }
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), timestamp, expired;
+            if (!long.TryParse(ctx.Request.QueryString["timestamp"], out timestamp) || !long.TryParse(ctx.Request.QueryString["expired"], out expired)
+                || Math.Abs(timestamp - now) > 300 || expired <= now)
+            {
+                StandInServer.WriteJson(ctx, 403, new { code = 4002, message = "signature expired" });
+                return true;
             }
             string voiceId = ctx.Request.QueryString["voice_id"];
             if (ctx.Request.IsWebSocketRequest)

@@ -2,6 +2,7 @@ using CymeTia.TencentCloud.ASR;
 using CymeTia.TencentCloud.ASR.Response;
 using Newtonsoft.Json;
 using ServiceStub;
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -25,6 +26,10 @@ namespace CymeTia.Tests
                     for (int i = 0; i < part[0] * 16; i++)
                         w.Write((short)(i % 32 < 16 ? part[1] : -part[1]));
 
+            // The signature's time is UTC whatever the machine's zone.
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT-8");
+            TimeZoneInfo.ClearCachedData();
             StandInServer server = new StandInServer("http://127.0.0.1:5093/asr/v2/");
             server.Handlers.Add(new AsrStandIn(secretKey).Handle);
             server.Start();
@@ -53,6 +58,8 @@ namespace CymeTia.Tests
             }
             finally
             {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
                 server.Stop();
                 File.Delete(pcm);
             }

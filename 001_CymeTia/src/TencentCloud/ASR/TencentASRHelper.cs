@@ -35,8 +35,10 @@ namespace CymeTia.TencentCloud.ASR
             _parameters.Add("needvad", "1");
             _parameters.Add("nonce", GetRandomString(10, true, false, false, false, ""));
             _parameters.Add("secretid", SECRET_ID);
-            _parameters.Add("timestamp", GetTimeStamp());
-            _parameters.Add("expired", GetTimeStamp());
+            string timestamp = GetTimeStamp();
+            _parameters.Add("timestamp", timestamp);
+            // 签名一天内有效
+            _parameters.Add("expired", (long.Parse(timestamp) + 24 * 60 * 60).ToString());
             _parameters.Add("voice_format", "1");
 
             //generate signature
@@ -120,7 +122,7 @@ namespace CymeTia.TencentCloud.ASR
 
         public static string GetTimeStamp()
         {
-            return Convert.ToInt64((DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
+            return Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
         }
 
         public static string GetRandomString(int length, bool useNum, bool useLow, bool useUpp, bool useSpe, string custom)
@@ -174,6 +176,7 @@ namespace CymeTia.TencentCloud.ASR
                     fileStream.Read(bytes, 0, nLen);
                     web.Send(bytes, 0, nLen);
                 }
+                fileStream.Close();
 
                 web.Send("{\"type\": \"end\"}");
             });
