@@ -55,12 +55,16 @@ namespace CymeTia
         private void ListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // SelectedIndex indexes FileInfoList directly because the ListBox is bound to that
-            // list.
+            // list. It is -1 when the selection is cleared or the list is reset.
+            if (this.imageListbox.SelectedIndex < 0)
+            {
+                return;
+            }
             string strPath = vm.FileInfoList[this.imageListbox.SelectedIndex].filePath;
             BitmapImage bitmapImage = new BitmapImage();
 
-            // If the file is missing, the preview is still replaced, with a BitmapImage that was
-            // never initialised.
+            // If the file is missing, the preview is cleared rather than given a BitmapImage that
+            // was never initialised.
             if (System.IO.File.Exists(strPath))
             {
                 bitmapImage.BeginInit();
@@ -73,6 +77,10 @@ namespace CymeTia
                     bitmapImage.EndInit();
                     bitmapImage.Freeze();
                 }
+            }
+            else
+            {
+                bitmapImage = null;
             }
             this.imagePreview.Source = bitmapImage;
         }

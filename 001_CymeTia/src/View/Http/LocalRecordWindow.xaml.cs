@@ -153,6 +153,10 @@ namespace CymeTia.View.Http
                 {
                     if (meetrecord.folderId == vm.MeetRecordInfoList[i].folderId)
                     {
+                        // The UI thread may rebuild the list during the upload, so the record is
+                        // taken once here and not looked up by index again.
+                        MeetRecordInfo record = vm.MeetRecordInfoList[i];
+
                         progressBar.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(delegate
                         {
                             progressBar.Value = 0;
@@ -164,12 +168,12 @@ namespace CymeTia.View.Http
                         }));
 
                         // The default progressStep of 100 gives this one record the whole bar.
-                        string meetId = uploadRecord(vm.MeetRecordInfoList[i].folderId, vm.MeetRecordInfoList[i].title);
+                        string meetId = uploadRecord(record.folderId, record.title);
 
                         if (!string.IsNullOrEmpty(meetId))
                         {
-                            vm.MeetRecordInfoList[i].uploadFlag = true;
-                            vm.MeetRecordInfoList[i].meetId = meetId;
+                            record.uploadFlag = true;
+                            record.meetId = meetId;
                         }
 
                         progressBar.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(delegate
@@ -182,19 +186,18 @@ namespace CymeTia.View.Http
                             progressBarBorder.Visibility = Visibility.Hidden;
                         }));
 
-                        // Invoke is synchronous, so i still holds the matched index when this
-                        // runs. ShowDialog also holds the worker until the share window closes.
+                        // ShowDialog holds the worker until the share window closes.
                         // The store is saved only after a successful upload.
                         Application.Current.Dispatcher.Invoke(new Action(delegate
                         {
-                            if (vm.MeetRecordInfoList[i].uploadFlag)
+                            if (record.uploadFlag)
                             {
                                 MeetRecordManagement.GetInstance().SaveToDB();
 
                                 ReQRCodeShareWindow reQRCodeShareWindow = new ReQRCodeShareWindow();
                                 reQRCodeShareWindow.Owner = this;
 
-                                reQRCodeShareWindow.InitData(vm.MeetRecordInfoList[i]);
+                                reQRCodeShareWindow.InitData(record);
 
                                 reQRCodeShareWindow.ShowDialog();
                             }
@@ -229,8 +232,9 @@ namespace CymeTia.View.Http
             FileInfo[] files = folder.GetFiles();
 
             // Integer division: 100 spread over 7 files is 14 per file, so the bar reaches 98. The
-            // caller's final set to 100 fills the remainder.
-            int step = progressStep / files.Count();
+            // caller's final set to 100 fills the remainder. An empty folder uploads nothing and
+            // returns an empty meetId.
+            int step = files.Count() > 0 ? progressStep / files.Count() : progressStep;
 
             foreach (FileInfo fi in files)
             {
@@ -247,6 +251,11 @@ namespace CymeTia.View.Http
                         progressBar.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(delegate{
                             progressBar.Value += step;
                         }));
+                    }
+                    else
+                    {
+                        // No meeting was created, so the other files have no id to attach to.
+                        break;
                     }
                 }
                 else
@@ -388,22 +397,23 @@ namespace CymeTia.View.Http
 
                 for (int i = 0; i < vm.MeetRecordInfoList.Count; i++)
                 {
-                    if ((vm.MeetRecordInfoList[i].bSelected) && (vm.MeetRecordInfoList[i].uploadFlag == false))
+                    MeetRecordInfo record = vm.MeetRecordInfoList[i];
+                    if ((record.bSelected) && (record.uploadFlag == false))
                     {
                         // Each record gets an equal share, for example 3 records get 33 each.
                         // Within a record that share is split again per file, so 5 files get 6
                         // each.
-                        string meetId = uploadRecord(vm.MeetRecordInfoList[i].folderId, vm.MeetRecordInfoList[i].title, 100 / checkcount);
+                        string meetId = uploadRecord(record.folderId, record.title, 100 / checkcount);
 
                         if (!string.IsNullOrEmpty(meetId))
                         {
-                            vm.MeetRecordInfoList[i].uploadFlag = true;
-                            vm.MeetRecordInfoList[i].meetId = meetId;
+                            record.uploadFlag = true;
+                            record.meetId = meetId;
                         }
                         // Selection is cleared for every record attempted, whether or not its
                         // upload succeeded. Already-uploaded records are skipped and keep their
                         // check.
-                        vm.MeetRecordInfoList[i].bSelected = false;
+                        record.bSelected = false;
                     }
                 }
 
@@ -515,21 +525,21 @@ namespace CymeTia.View.Http
                         if (Directory.Exists(dirPath))
                         {
                             ZipHelper.ZipDir(dirPath, zipPath, 5, CoolMainContent.zipPassword);
+
+                            // On a name clash, the counter n is appended: if "A.asgx" exists,
+                            // "A0.asgx" is tried, then "A1.asgx". n is shared across all records in
+                            // this run and never resets, so later suffixes start higher.
+                            string newPath = outDir + "\\" + fileName + ".asgx";
+                            while (File.Exists(newPath))
+                            {
+                                newPath = outDir + "\\" + fileName + n.ToString() + ".asgx";
+                                n++;
+                            }
+
+                            File.Copy(zipPath, newPath, true);
+
+                            File.Delete(zipPath);
                         }
-
-                        // On a name clash, the counter n is appended: if "A.asgx" exists,
-                        // "A0.asgx" is tried, then "A1.asgx". n is shared across all records in
-                        // this run and never resets, so later suffixes start higher.
-                        string newPath = outDir + "\\" + fileName + ".asgx";
-                        while (File.Exists(newPath))
-                        {
-                            newPath = outDir + "\\" + fileName + n.ToString() + ".asgx";
-                            n++;
-                        }
-
-                        File.Copy(zipPath, newPath, true);
-
-                        File.Delete(zipPath);
 
 
                         vm.MeetRecordInfoList[i].bSelected = false;

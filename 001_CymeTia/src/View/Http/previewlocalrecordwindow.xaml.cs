@@ -36,6 +36,9 @@ namespace CymeTia.View.Http
 
         public bool isMusicEnd = true;
 
+        // True while the timer moves the slider, so Timeline_ValueChanged does not seek then.
+        private bool isTimerUpdate = false;
+
         private List<ResultInfo> TranclateTextResultList = new List<ResultInfo>();
 
         private string meetingid = string.Empty;
@@ -74,6 +77,12 @@ namespace CymeTia.View.Http
             mediaElement.MediaEnded += new RoutedEventHandler(MediaElement_MediaEnded);
             timeline.ValueChanged += new RoutedPropertyChangedEventHandler<double>(Timeline_ValueChanged);
             sd_volume.ValueChanged += new RoutedPropertyChangedEventHandler<double>(Volume_ValueChanged);
+            this.Closed += new EventHandler(Window_Closed);
+        }
+
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            dispatcherTimer.Stop();
         }
 
         private void Volume_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
@@ -88,6 +97,8 @@ namespace CymeTia.View.Http
             if (mediaElement.NaturalDuration.HasTimeSpan)
             {
                 timeline.Maximum = mediaElement.NaturalDuration.TimeSpan.TotalMilliseconds;
+                // Removed first, since the media is opened again on each replay.
+                dispatcherTimer.Tick -= new EventHandler(DispatcherTimer_Tick);
                 dispatcherTimer.Tick += new EventHandler(DispatcherTimer_Tick);
                 // 100 ms ticks, so the slider, clock and subtitle update about ten times a second.
                 dispatcherTimer.Interval = new TimeSpan(0, 0, 0, 0, 100);
@@ -106,9 +117,11 @@ namespace CymeTia.View.Http
 
         private void DispatcherTimer_Tick(object sender, EventArgs e)
         {
-            // Setting the slider here also raises Timeline_ValueChanged, which seeks the media to
-            // the value just read.
+            // Setting the slider here also raises Timeline_ValueChanged; the flag keeps it from
+            // seeking the media to the value just read.
+            isTimerUpdate = true;
             timeline.Value = mediaElement.Position.TotalMilliseconds;
+            isTimerUpdate = false;
 
             TimeSpan time = mediaElement.Position;
 
@@ -140,6 +153,8 @@ namespace CymeTia.View.Http
 
         private void Timeline_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
+            if (isTimerUpdate)
+                return;
             // Cast truncates fractional milliseconds, e.g. 1234.9 becomes 1234.
             int ms = (int)timeline.Value;
             TimeSpan time = new TimeSpan(0, 0, 0, 0, ms);
@@ -211,8 +226,12 @@ namespace CymeTia.View.Http
                     image.Freeze();
                 }
             }
-            // When the file is missing, an uninitialised BitmapImage is assigned, so nothing is
-            // shown.
+            else
+            {
+                // When the file is missing, the preview is cleared rather than given an
+                // uninitialised BitmapImage.
+                image = null;
+            }
             imagePreview.Source = image;
         }
 
@@ -300,8 +319,8 @@ namespace CymeTia.View.Http
                     FileInfo[] files = directoryInfo.GetFiles();
 
                     // Integer division, so the steps can sum to less than 100. For example, 3
-                    // files give 33 each, which is 99 in total.
-                    int proceessStep = 100 / (files.Length);//进度条步数
+                    // files give 33 each, which is 99 in total. An empty folder uploads nothing.
+                    int proceessStep = files.Length > 0 ? 100 / (files.Length) : 100;//进度条步数
 
                     // Order matters here. The first file in directory order creates the meeting
                     // and returns meeting_id, and every later file is attached to that id.
@@ -325,6 +344,11 @@ namespace CymeTia.View.Http
                                 {
                                     progressBar.Value += proceessStep;
                                 }));
+                            }
+                            else
+                            {
+                                // No meeting was created, so the other files have no id to attach to.
+                                break;
                             }
                         }
                         //非首次上传图片
@@ -366,6 +390,10 @@ namespace CymeTia.View.Http
                             ReQRcode.Owner = this;
                             ReQRcode.InitData(vm.MeetRecordInfoList[perentIndex]);
                             ReQRcode.ShowDialog();
+                        }
+                        else
+                        {
+                            TimerMessageBox.Show(this, CommonViewModel.Current.LanguageDefn.GetTextValue("Text_RecordNoUpload"));
                         }
                     }));
 
