@@ -287,11 +287,11 @@ namespace CymeTia.View.Http
                     // The record folder is packed at compression level 5 with the shared zip
                     // password. This only happens when the folder exists.
                     ZipHelper.ZipDir(para_zipPathName, zipFilePath, 5, Common.APSla.CoolMainContent.zipPassword);
+                    // Copying overwrites any file the user chose to replace. The temporary zip is then
+                    // removed.
+                    File.Copy(zipFilePath, saveFileDialog.FileName, true);
+                    File.Delete(zipFilePath);
                 }
-                // Copying overwrites any file the user chose to replace. The temporary zip is then
-                // removed.
-                File.Copy(zipFilePath, saveFileDialog.FileName, true);
-                File.Delete(zipFilePath);
             }
         }
 

@@ -21,6 +21,7 @@ using NAudio.Wave;
 using System.Windows.Threading;
 using Newtonsoft.Json.Linq;
 using System.Security.Cryptography;
+using System.Runtime.InteropServices;
 
 namespace CymeTia.View.Http
 {
@@ -36,6 +37,13 @@ namespace CymeTia.View.Http
         private int hotkeySpace;
         string qrCodeString = string.Empty;
         private MeetRecordInfo meetInfo= null;
+
+        [DllImport("user32.dll")]
+        private static extern bool UnregisterHotKey(IntPtr hWnd, int id);
+
+        [DllImport("kernel32.dll")]
+        private static extern ushort GlobalDeleteAtom(ushort nAtom);
+
         public QRCodeShareWindow()
         {
             InitializeComponent();
@@ -49,7 +57,11 @@ namespace CymeTia.View.Http
             {
                 // Screen bounds are in physical pixels, while WPF positions use 96-DPI units. At
                 // 144 DPI the scale is 1.5, so a 1920-pixel-wide screen becomes 1280 units.
-                double scale = System.Drawing.Graphics.FromHwnd(new WindowInteropHelper(this).Handle).DpiX / 96f;
+                double scale;
+                using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromHwnd(new WindowInteropHelper(this).Handle))
+                {
+                    scale = graphics.DpiX / 96f;
+                }
                 this.Top = System.Windows.Forms.Screen.AllScreens[1].Bounds.Top / scale;
                 this.Left = System.Windows.Forms.Screen.AllScreens[1].Bounds.Left / scale;
                 this.Width = System.Windows.Forms.Screen.AllScreens[1].Bounds.Width / scale;
@@ -74,6 +86,21 @@ namespace CymeTia.View.Http
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             this.RegisterHotKey();
+        }
+
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            // The window handle is still valid here; the keys registered in Window_Loaded are
+            // released and the atoms deleted, so they are free for the next window.
+            IntPtr handle = new WindowInteropHelper(this).Handle;
+            UnregisterHotKey(handle, hotkeyEsc);
+            UnregisterHotKey(handle, hotkeyBackSpace);
+            UnregisterHotKey(handle, hotkeyEnter);
+            UnregisterHotKey(handle, hotkeySpace);
+            GlobalDeleteAtom((ushort)hotkeyEsc);
+            GlobalDeleteAtom((ushort)hotkeyBackSpace);
+            GlobalDeleteAtom((ushort)hotkeyEnter);
+            GlobalDeleteAtom((ushort)hotkeySpace);
         }
 
         private void RegisterHotKey()
@@ -147,11 +174,11 @@ namespace CymeTia.View.Http
                 if (Directory.Exists(meetFolder))
                 {
                     ZipHelper.ZipDir(meetFolder, zipFile, 5, CoolMainContent.zipPassword);
+                    // Overwrite is true because the save dialog has already let the user choose an
+                    // existing file.
+                    File.Copy(zipFile, saveFileDialog.FileName, true);
+                    File.Delete(zipFile);
                 }
-                // Overwrite is true because the save dialog has already let the user choose an
-                // existing file.
-                File.Copy(zipFile, saveFileDialog.FileName, true);
-                File.Delete(zipFile);
             }
         }
 
@@ -166,21 +193,23 @@ namespace CymeTia.View.Http
             // For example, a remainder of 0 gives 1000 and 8998 gives 9998.
             int num = 1000 + (int)(BitConverter.ToUInt32(randomBytes, 0) % 8999);
             this.tb_password.Text = num.ToString();
-            // The code stays in the text box and the box stays checked even when the service
-            // answers with a code other than "200"; only a message is shown.
+            // When the service answers with a code other than "200", or cannot be reached (empty
+            // answer), a message is shown, the code is cleared and the box is unchecked again.
             BaseResponse setResp = JsonConvert.DeserializeObject<BaseResponse>(HttpHelper.GetInstance().SetMeetingPassword("https://api.meeting.example/device/set_password", CoolMainContent.loginViewModel.userInfoResponse.access_token, meetInfo.meetId, tb_password.Text));
-            if (setResp.code != "200")
+            if (setResp?.code != "200")
             {
-                MessageBox.Show(setResp.error, "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                MessageBox.Show(setResp?.error ?? CommonViewModel.Current.LanguageDefn.GetTextValue("Text_RequestFail"), "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                this.tb_password.Text = string.Empty;
+                cb_isPw.IsChecked = false;
             }
         }
 
         private void cb_isPw_Unchecked(object sender, RoutedEventArgs e)
         {
             BaseResponse resp = JsonConvert.DeserializeObject<BaseResponse>(HttpHelper.GetInstance().CancelMeetingPassword("https://api.meeting.example/device/cancel_password", CoolMainContent.loginViewModel.userInfoResponse.access_token, meetInfo.meetId));
-            if (resp.code != "200")
+            if (resp?.code != "200")
             {
-                MessageBox.Show(resp.error, "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                MessageBox.Show(resp?.error ?? CommonViewModel.Current.LanguageDefn.GetTextValue("Text_RequestFail"), "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
             }
         }
     }

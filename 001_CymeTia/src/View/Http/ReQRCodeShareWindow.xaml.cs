@@ -4,6 +4,7 @@ using CymeTia.Helper;
 using CymeTia.Model;
 using CymeTia.Model.Entity.Response;
 using CymeTia.View.Msg;
+using CymeTia.ViewModel;
 using Newtonsoft.Json;
 using System;
 using System.IO;
@@ -72,10 +73,10 @@ namespace CymeTia.View.Http
                         // The folder is zipped only for records not yet uploaded whose folder
                         // exists locally.
                         ZipHelper.ZipDir(temp, realSaveTempPath, 5, CoolMainContent.zipPassword);
+                        File.Copy(realSaveTempPath, saveFileDialog.FileName, true);
+                        File.Delete(realSaveTempPath);
                     }
                 }
-                File.Copy(realSaveTempPath, saveFileDialog.FileName, true);
-                File.Delete(realSaveTempPath);
             }
         }
 
@@ -89,9 +90,15 @@ namespace CymeTia.View.Http
             // UInt32 % 8999 gives 0..8998, so the code is 1000..9998 and always four digits.
             int code = 1000 + (int)(BitConverter.ToUInt32(bytes, 0) % 8999);
             tb_password.Text = code.ToString();
-            // The code shown in the text box is the one sent to the server.
+            // The code shown in the text box is the one sent to the server. If the server does not
+            // accept it, the code is cleared and the box is unchecked again.
             BaseResponse res = (BaseResponse)JsonConvert.DeserializeObject(HttpHelper.GetInstance().SetMeetingPassword("https://api.meetings.example/device/set_password", CoolMainContent.loginViewModel.userInfoResponse.access_token, meetInfo.meetId, tb_password.Text), typeof(BaseResponse));
-            if (res.code != "200") TimerMessageBox.Show(this, res.error);
+            if (res?.code != "200")
+            {
+                TimerMessageBox.Show(this, res?.error ?? CommonViewModel.Current.LanguageDefn.GetTextValue("Text_RequestFail"));
+                tb_password.Text = string.Empty;
+                cb_isPw.IsChecked = false;
+            }
         }
 
         private void cb_isPw_Unchecked(object sender, RoutedEventArgs e)
@@ -102,7 +109,7 @@ namespace CymeTia.View.Http
         private void CancelMeetPassword()
         {
             BaseResponse res = (BaseResponse)JsonConvert.DeserializeObject(HttpHelper.GetInstance().CancelMeetingPassword("https://api.meetings.example/device/cancel_password", CoolMainContent.loginViewModel.userInfoResponse.access_token, meetInfo.meetId), typeof(BaseResponse));
-            if (res.code != "200") TimerMessageBox.Show(this, res.error);
+            if (res?.code != "200") TimerMessageBox.Show(this, res?.error ?? CommonViewModel.Current.LanguageDefn.GetTextValue("Text_RequestFail"));
         }
     }
 }

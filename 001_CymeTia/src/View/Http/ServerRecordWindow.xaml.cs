@@ -77,6 +77,7 @@ namespace CymeTia.View.Http
         {
             // The worker was started from the UI thread, so this runs there and may set controls
             // directly.
+            if (e.Error != null) TimerMessageBox.Show(this, CommonViewModel.Current.LanguageDefn.GetTextValue("Text_RequestFail"));
             if (serverRecordViewModel.tempInfoList.Count == 0)
             {
                 Page_NoRecord.Visibility = Visibility.Visible;
@@ -263,6 +264,9 @@ namespace CymeTia.View.Http
                 return;
             }
             // Export runs on a pool thread, so every control update goes through BeginInvoke.
+            // It works on a copy of the list taken here, so deleting a record or closing the
+            // window during the export does not shift or empty the list it walks.
+            var records = serverRecordViewModel.MeetRecordInfoList.ToList();
             Task.Factory.StartNew(() =>
             {
                 progressBar.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() =>
@@ -273,7 +277,7 @@ namespace CymeTia.View.Http
                 {
                     progressBarBorder.Visibility = Visibility.Visible;
                 }));
-                var num = serverRecordViewModel.MeetRecordInfoList.Where(p => p.bSelected).Count();
+                var num = records.Where(p => p.bSelected).Count();
                 // Integer division: 3 selected gives 33 per record, reaching 99, so the bar is set
                 // to 100 at the end; zero selected avoids dividing by zero.
                 var step = num == 0 ? 0 : 100 / num;
@@ -281,11 +285,11 @@ namespace CymeTia.View.Http
                 // so with A.asgx already present the next free name is A1.asgx, and a later clash
                 // carries on from the current count.
                 int i = 1;
-                for (int j = 0; j < serverRecordViewModel.MeetRecordInfoList.Count; j++)
+                for (int j = 0; j < records.Count; j++)
                 {
-                    if (serverRecordViewModel.MeetRecordInfoList[j].bSelected)
+                    if (records[j].bSelected)
                     {
-                        serverRecordViewModel.GetRecordFile(serverRecordViewModel.MeetRecordInfoList[j].meetId);
+                        serverRecordViewModel.GetRecordFile(records[j].meetId);
                         string tempFilePath = Path.GetTempPath() + "elriria\\";
                         if (!Directory.Exists(tempFilePath))
                         {
@@ -293,13 +297,9 @@ namespace CymeTia.View.Http
                         }
                         // Titles are cleaned for use as file names before naming the zip and the
                         // .asgx.
-                        string temp = CommonFunction.ReplaceBadCharOfFileName(serverRecordViewModel.MeetRecordInfoList[j].title);
+                        string temp = CommonFunction.ReplaceBadCharOfFileName(records[j].title);
                         string realSaveTempPath = tempFilePath + temp + ".zip";
-                        string localDir = serverRecordViewModel.serverPath + serverRecordViewModel.MeetRecordInfoList[j].meetId;
-                        if (Directory.Exists(localDir))
-                        {
-                            ZipHelper.ZipDir(localDir, realSaveTempPath, 5, MyApplication.zipPassword);
-                        }
+                        string localDir = serverRecordViewModel.serverPath + records[j].meetId;
                         string outDirResult = outDir + "\\" + temp + ".asgx";
                         while (true)
                         {
@@ -313,15 +313,19 @@ namespace CymeTia.View.Http
                                 break;
                             }
                         }
-                        File.Copy(realSaveTempPath, outDirResult, true);
-                        File.Delete(realSaveTempPath);
+                        if (Directory.Exists(localDir))
+                        {
+                            ZipHelper.ZipDir(localDir, realSaveTempPath, 5, MyApplication.zipPassword);
+                            File.Copy(realSaveTempPath, outDirResult, true);
+                            File.Delete(realSaveTempPath);
+                        }
                         progressBar.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() =>
                         {
                             progressBar.Value += step;
                         }));
                         // Exported records are unselected, so a repeat export does not include
                         // them again.
-                        serverRecordViewModel.MeetRecordInfoList[j].bSelected = false;
+                        records[j].bSelected = false;
                     }
                 }
                 progressBar.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() =>

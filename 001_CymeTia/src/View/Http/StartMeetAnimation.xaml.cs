@@ -23,6 +23,7 @@ namespace CymeTia.View.Http
                 // bounds are divided by this window's DPI scale; at 144 DPI (1.5) a 1920-wide
                 // screen at Left 1920 gives Left 1280 + (1280 - 320) / 2 = 1760.
                 double dpix = grap.DpiX / 96.0f;
+                grap.Dispose();
                 this.Top = ((F.Screen.AllScreens[1].Bounds.Top/dpix) + (F.Screen.AllScreens[1].Bounds.Height/dpix - 320) / 2);
                 this.Left = ((F.Screen.AllScreens[1].Bounds.Left/dpix) + (F.Screen.AllScreens[1].Bounds.Width/dpix - 320) / 2);
             }
