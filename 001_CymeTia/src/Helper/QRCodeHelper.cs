@@ -62,6 +62,8 @@ namespace CymeTia.Helper
             logoRec.X = qrCodeImg.Width / 2 - logoRec.Width / 2;
             logoRec.Y = qrCodeImg.Height / 2 - logoRec.Height / 2;
             graphic.DrawImage(logoImg, logoRec);
+            graphic.Dispose();
+            logoImg.Dispose();
             return qrCodeImg;
         }
     }

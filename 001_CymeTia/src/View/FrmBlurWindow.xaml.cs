@@ -6,6 +6,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -23,6 +24,12 @@ namespace CymeTia.View
     public partial class FrmBlurWindow : Window
     {
         private const int WM_MBUTTONDOWN = 0x0207;
+
+        [DllImport("user32.dll")]
+        private static extern bool UnregisterHotKey(IntPtr hWnd, int id);
+
+        [DllImport("kernel32.dll")]
+        private static extern ushort GlobalDeleteAtom(ushort nAtom);
 
         CymeTia.Common.KeyboardHook _keyboardHook = null;
         int hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight;
@@ -75,6 +82,7 @@ namespace CymeTia.View
             // Converts device pixels to WPF units using the desktop DPI. At 144 DPI the factor is
             // 0.667, so a 1920-pixel-wide screen becomes 1280 units.
             double ScaleFactor = (96.0 / g.DpiX);
+            g.Dispose();
 
             this.Left = displayinfo.rcScreen.X * ScaleFactor;
             this.Top = displayinfo.rcScreen.Y * ScaleFactor;
@@ -230,6 +238,17 @@ namespace CymeTia.View
                 CoolMainContent.sSize = (int)magnifierRect.Width / 2;
 
 
+            }
+        }
+
+        private void thisWindow_Closing(object sender, CancelEventArgs e)
+        {
+            //注销热键
+            IntPtr hwnd = new WindowInteropHelper(this).Handle;
+            foreach (int hotkey in new[] { hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight })
+            {
+                UnregisterHotKey(hwnd, hotkey);
+                GlobalDeleteAtom((ushort)hotkey);
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -36,6 +37,12 @@ namespace CymeTia.View
 
         //鼠标是否点击追光
         private bool isMove = false;
+
+        [DllImport("user32.dll")]
+        private static extern bool UnregisterHotKey(IntPtr hWnd, int id);
+
+        [DllImport("kernel32.dll")]
+        private static extern ushort GlobalDeleteAtom(ushort nAtom);
 
         #endregion
 
@@ -92,6 +99,7 @@ namespace CymeTia.View
             // monitor. At 144 DPI the scale is 0.667, so a 1920-pixel-wide screen becomes 1280
             // units.
             double scale = 96 / graphics.DpiX;
+            graphics.Dispose();
             Left = displayinfo.rcScreen.X * scale;
             Top = displayinfo.rcScreen.Y * scale;
             Width = displayinfo.rcScreen.Width * scale;
@@ -212,7 +220,9 @@ namespace CymeTia.View
         #endregion
         private PathGeometry EllipseClip(Point pt, double size)
         {
-            RectangleGeometry r1 = new RectangleGeometry(new Rect(new System.Windows.Size(this.ActualWidth, this.ActualHeight)));
+            // Width and Height are set in the constructor, before layout gives ActualWidth and
+            // ActualHeight a value.
+            RectangleGeometry r1 = new RectangleGeometry(new Rect(new System.Windows.Size(this.Width, this.Height)));
             Geometry r2 = null;
             if (!APSla.CoolMainContent.bSpotlightShape)
             {
@@ -259,6 +269,17 @@ namespace CymeTia.View
             // Stores the radius so the next overlay opens at the same size; Window_Loaded reads it
             // back.
             APSla.CoolMainContent.sSize = dShotSize;
+        }
+
+        private void thisWindow_Closing(object sender, CancelEventArgs e)
+        {
+            //注销热键
+            IntPtr hwnd = new WindowInteropHelper(this).Handle;
+            foreach (int hotkey in new[] { hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight })
+            {
+                UnregisterHotKey(hwnd, hotkey);
+                GlobalDeleteAtom((ushort)hotkey);
+            }
         }
 
         /// <summary>

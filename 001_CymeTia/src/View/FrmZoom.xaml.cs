@@ -31,6 +31,12 @@ namespace CymeTia.View
 
         [DllImport("gdi32.dll")]
         public static extern bool DeleteObject(IntPtr hObject);
+
+        [DllImport("user32.dll")]
+        public static extern bool UnregisterHotKey(IntPtr hWnd, int id);
+
+        [DllImport("kernel32.dll")]
+        public static extern ushort GlobalDeleteAtom(ushort nAtom);
         #endregion
 
         private int hotkeyEsc;//添加按下Esc的热键 
@@ -123,6 +129,7 @@ namespace CymeTia.View
             // Converts physical pixels to WPF units using the screen DC's DPI. At 144 DPI a
             // 1920-pixel-wide monitor becomes 1280 units.
             double zoom = 96 / graphics.DpiX;
+            graphics.Dispose();
             this.Left = displayinfo.rcScreen.X * zoom;
             this.Top = displayinfo.rcScreen.Y * zoom;
             this.Width = displayinfo.rcScreen.Width * zoom;
@@ -195,6 +202,17 @@ namespace CymeTia.View
                 Common.APSla.CoolMainContent.pSize = (int)magnifierEllipse.Width;
             else
                 Common.APSla.CoolMainContent.pSize = (int)magnifierRect.Width;
+        }
+
+        private void thisWindow_Closing(object sender, CancelEventArgs e)
+        {
+            //注销热键
+            IntPtr hwnd = new WindowInteropHelper(this).Handle;
+            foreach (int hotkey in new[] { hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight })
+            {
+                UnregisterHotKey(hwnd, hotkey);
+                GlobalDeleteAtom((ushort)hotkey);
+            }
         }
 
         public int Rate

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using CymeTia.Common;
@@ -33,6 +34,15 @@ namespace CymeTia.View
         public DisplayInfo _DisplayInfo;
         double dpixRatio;
 
+        [DllImport("user32.dll")]
+        private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
+
+        [DllImport("user32.dll")]
+        private static extern bool UnregisterHotKey(IntPtr hWnd, int id);
+
+        [DllImport("kernel32.dll")]
+        private static extern ushort GlobalDeleteAtom(ushort nAtom);
+
         public LaserWindow(DisplayInfo displayinfo)
 		{
 			InitializeComponent();
@@ -45,7 +55,8 @@ namespace CymeTia.View
 
              // Converts device pixels to WPF units using the desktop DPI. At 144 DPI the ratio is
              // 96/144 ≈ 0.667, so a display at X=1920 px gets Left=1280.
-             dpixRatio = 96.0 / System.Drawing.Graphics.FromHwnd(IntPtr.Zero).DpiX;
+             using (var g = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
+                 dpixRatio = 96.0 / g.DpiX;
             this.Left = displayinfo.rcScreen.X *dpixRatio;
             this.Top = displayinfo.rcScreen.Y*dpixRatio; ;
             this.Width = displayinfo.rcScreen.Width*dpixRatio;
@@ -78,9 +89,9 @@ namespace CymeTia.View
             this.EllipseLaser.Fill.Opacity = CoolMainContent.DlOpacity;
             //隐藏系统鼠标
             Mouse.OverrideCursor = Cursors.None;
-            //设置激光笔的位置
-            laserP.X = System.Windows.Forms.Cursor.Position.X*dpixRatio;
-            laserP.Y = System.Windows.Forms.Cursor.Position.Y * dpixRatio;
+            //设置激光笔的位置：屏幕坐标减去窗口左上角即为画布坐标
+            laserP.X = System.Windows.Forms.Cursor.Position.X*dpixRatio - this.Left;
+            laserP.Y = System.Windows.Forms.Cursor.Position.Y * dpixRatio - this.Top;
             Canvas.SetLeft(this.EllipseLaser, (laserP.X - dLaserFactor));
             Canvas.SetTop(this.EllipseLaser, (laserP.Y - dLaserFactor));
         }
@@ -98,6 +109,13 @@ namespace CymeTia.View
 
         private void LaserXWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            //注销热键
+            var hwnd = (new WindowInteropHelper(this)).Handle;
+            foreach (int hotkey in new[] { hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight })
+            {
+                UnregisterHotKey(hwnd, hotkey);
+                GlobalDeleteAtom((ushort)hotkey);
+            }
             GC.Collect();
         }
         public void UpdateColor()
@@ -122,7 +140,7 @@ namespace CymeTia.View
         {
             var hwnd = (new WindowInteropHelper(this)).Handle;
             //设置窗口无焦点 (GWL_EXSTYLE, WS_EX_NOACTIVATE)
-            WindowsApi.SetWindowLong(hwnd, -20, (IntPtr)0x08000000);
+            WindowsApi.SetWindowLong(hwnd, -20, (IntPtr)(GetWindowLong(hwnd, -20) | 0x08000000));
         }
 
         private void RegisterHotKey()

@@ -4,6 +4,7 @@ using CymeTia.Helper;
 using CymeTia.Model;
 using System;
 using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -43,10 +44,21 @@ namespace CymeTia.View
         int hotkeyRight;
         KeyboardHook _keyboardHook;
         static double dpixRatio;
+
+        [DllImport("user32.dll")]
+        private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
+
+        [DllImport("user32.dll")]
+        private static extern bool UnregisterHotKey(IntPtr hWnd, int id);
+
+        [DllImport("kernel32.dll")]
+        private static extern ushort GlobalDeleteAtom(ushort nAtom);
+
         public SpotlightWindow()
         {
             InitializeComponent();
-            dpixRatio = System.Drawing.Graphics.FromHwnd(System.IntPtr.Zero).DpiX / 96f;
+            using (var g = System.Drawing.Graphics.FromHwnd(System.IntPtr.Zero))
+                dpixRatio = g.DpiX / 96f;
             _keyboardHook = new KeyboardHook();
             _keyboardHook.SetHookCallBack(NewKeyPress);
             _keyboardHook.InstallHook();
@@ -117,6 +129,15 @@ namespace CymeTia.View
 
         private void WindowShot_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            // The hook and the hotkeys are system-wide, so they are released however the window
+            // closes: by a hooked key, a hotkey, a click or KeyDown.
+            _keyboardHook.UninstallHook();
+            IntPtr hwnd = new WindowInteropHelper(this).Handle;
+            foreach (int hotkey in new[] { hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight })
+            {
+                UnregisterHotKey(hwnd, hotkey);
+                GlobalDeleteAtom((ushort)hotkey);
+            }
             GC.Collect();
         }
         
@@ -149,7 +170,9 @@ namespace CymeTia.View
             // Keeps clicks on the overlay from taking focus from the window being presented.
             const int WS_EX_NOACTIVATE = 0x08000000;
             int nIndex1 = GWL_EXSTYLE;
-            IntPtr dwNewLong = (IntPtr)(WS_EX_NOACTIVATE);
+            // Added to the current extended style, which keeps WS_EX_LAYERED (AllowsTransparency)
+            // and WS_EX_TOPMOST.
+            IntPtr dwNewLong = (IntPtr)(GetWindowLong(hwnd, nIndex1) | WS_EX_NOACTIVATE);
             WindowsApi.SetWindowLong(hwnd, nIndex1, dwNewLong);
         }
 

@@ -37,6 +37,17 @@ namespace CymeTia.View
         [DllImport("user32.dll")]
         public static extern int SetWindowLong(IntPtr hWnd, int nIndex, IntPtr dwNewLong);
 
+        //读取窗口参数
+        [DllImport("user32.dll")]
+        public static extern int GetWindowLong(IntPtr hWnd, int nIndex);
+
+        //注销热键
+        [DllImport("user32.dll")]
+        public static extern bool UnregisterHotKey(IntPtr hWnd, int id);
+
+        //删除全局原子
+        [DllImport("kernel32.dll")]
+        public static extern ushort GlobalDeleteAtom(ushort nAtom);
 
         #endregion
 
@@ -75,7 +86,8 @@ namespace CymeTia.View
             InitializeComponent();
             // This is the system DPI scale relative to 96, so 144 DPI gives 1.5. It is static so
             // the static Capture can use it, and it must be set before Capture runs in Loaded.
-            dpixRatio = Graphics.FromHwnd(IntPtr.Zero).DpiX / 96f;
+            using (Graphics g = Graphics.FromHwnd(IntPtr.Zero))
+                dpixRatio = g.DpiX / 96f;
 
         }
 
@@ -93,10 +105,10 @@ namespace CymeTia.View
             RegisterHotKey();
             dZoomSize = CoolMainContent.pSize;
             var z = CoolMainContent.MagnifierZoomSize;
-            // The integer division runs before the float conversion: 240 gives 60. The captured
-            // square starts this far left of and above the pointer, so with a zoom of 2 the
-            // 120-pixel source is centred on it.
-            factor = dZoomSize/4;
+            // Half the captured square, which is the lens size over the zoom: 240 at zoom 2 gives
+            // 60 and at zoom 3 gives 40. The square starts this far left of and above the
+            // pointer, so it is centred on it.
+            factor = dZoomSize / (2 * z);
 
             se = new System.Drawing.Size(dZoomSize, dZoomSize);//缩放放大镜大小
             // The source square is the lens size divided by the zoom: 240 at zoom 2 is 120x120,
@@ -129,12 +141,14 @@ namespace CymeTia.View
             MemoryStream ms = new MemoryStream();
 
             bitmap_.Save(ms, ImageFormat.Bmp);
+            ms.Position = 0;
 
 
             ImageBrush imageBrush = new ImageBrush();
 
 
             imageBrush.ImageSource = (ImageSource)imageSourceConverter.ConvertFrom(ms);
+            ms.Dispose();
 
 
         }
@@ -151,6 +165,13 @@ namespace CymeTia.View
 
         private void WindowZoomX_Closing(object sender, CancelEventArgs e)
         {
+            // The hotkeys registered in Loaded are released and their atoms deleted.
+            var helper = new WindowInteropHelper(this);
+            foreach (int hotkey in new[] { hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight })
+            {
+                UnregisterHotKey(helper.Handle, hotkey);
+                GlobalDeleteAtom((ushort)hotkey);
+            }
             GC.Collect();
         }
 
@@ -251,9 +272,13 @@ namespace CymeTia.View
                 gMag.DrawImage(img, 0, 0, bMag.Width, bMag.Height);//将缓存的原始画质截屏缩放到自定义大小后绘制
                 gMag.DrawEllipse(mPen, rectEdge);
             }
+            img.Dispose();
+            path.Dispose();
             // The magnified image is shown only as the mouse cursor. The window itself draws
-            // nothing else.
+            // nothing else. The replaced cursor is no longer in use and is destroyed.
+            var oldCursor = this.Cursor;
             this.Cursor = BitmapCursor.CreateBmpCursor(cImg);
+            oldCursor?.Dispose();
             GC.Collect();//强制释放内存
 
         }
@@ -261,9 +286,9 @@ namespace CymeTia.View
         private void SetWindowNoFocus()
         {
             var helper = new WindowInteropHelper(this);
-            // The whole extended style is set to this one flag, so any other extended style bits
-            // are cleared. The window is not activated when clicked.
-            SetWindowLong(helper.Handle, GWL_EXSTYLE, (IntPtr)WS_EX_NOACTIVATE);//设置窗口样式
+            // The flag is added to the current extended style, so the other extended style bits
+            // stay. The window is not activated when clicked.
+            SetWindowLong(helper.Handle, GWL_EXSTYLE, (IntPtr)(GetWindowLong(helper.Handle, GWL_EXSTYLE) | WS_EX_NOACTIVATE));//设置窗口样式
         }
         /// <summary>
         /// These are system-wide hotkeys while the window is open, with atoms used as their ids.
@@ -347,11 +372,12 @@ namespace CymeTia.View
             }
             dZoomSize += 20;
            
-            factor = dZoomSize / 4;
+            factor = dZoomSize / (2 * CoolMainContent.MagnifierZoomSize);
             se = new System.Drawing.Size(dZoomSize, dZoomSize);//缩放放大镜大小
             var z = CoolMainContent.MagnifierZoomSize;
             bOrgin = new Bitmap((int)(se.Width / z), (int)(se.Height / z));
             bMag = new Bitmap(se.Width, se.Height);
+            gpOrgin.Dispose();
             gpOrgin = Graphics.FromImage(bOrgin);
             cImg = new Bitmap(dZoomSize, dZoomSize);
             rectEdge = new System.Drawing.Rectangle(0, 0, (int)cImg.Width, (int)cImg.Height);
@@ -368,11 +394,12 @@ namespace CymeTia.View
                 return;
             }
             dZoomSize -= 20;
-            factor = dZoomSize / 4;
+            factor = dZoomSize / (2 * CoolMainContent.MagnifierZoomSize);
             se = new System.Drawing.Size(dZoomSize, dZoomSize);//缩放放大镜大小
             var z = CoolMainContent.MagnifierZoomSize;
             bOrgin = new Bitmap((int)(se.Width / z), (int)(se.Height / z));
             bMag = new Bitmap(se.Width, se.Height);
+            gpOrgin.Dispose();
             gpOrgin = Graphics.FromImage(bOrgin);
             cImg = new Bitmap(dZoomSize, dZoomSize);
             rectEdge = new System.Drawing.Rectangle(0, 0, (int)cImg.Width, (int)cImg.Height);
@@ -402,7 +429,11 @@ namespace CymeTia.View
             CymeTia.View.Effect.UsmSharpen(bOrgin, ref rect, 20, 80);
             g.DrawImage(bOrgin, 0, 0, bMag.Width, bMag.Height);//将缓存的原始画质截屏缩放到自定义大小后绘制
             g.DrawEllipse(mPen, rectEdge);
+            g.Dispose();
+            path.Dispose();
+            var oldCursor = this.Cursor;
             this.Cursor = BitmapCursor.CreateBmpCursor(cImg);
+            oldCursor?.Dispose();
             GC.Collect();//强制释放内存
 
         }
