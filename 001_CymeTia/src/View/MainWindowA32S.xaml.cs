@@ -52,8 +52,8 @@ namespace CymeTia.View
         private void btnKeyUp_Click(object sender, RoutedEventArgs e)
         {
             // For A9 and A9Pro the buttons are swapped, so this one opens the Down editor. Before
-            // that, the other editor, if visible, saves its keys and is closed so its edits are
-            // kept.
+            // that, any visible editor, the other one or the same one, saves its keys and is
+            // closed so its edits are kept.
             if(CoolMainContent.DeviceModel == eDevicemodel.A9||CoolMainContent.DeviceModel == eDevicemodel.A9Pro)
             {
                 if (customKeyWin_Up != null && customKeyWin_Up.Visibility == Visibility.Visible)
@@ -63,6 +63,11 @@ namespace CymeTia.View
                     customKeyWin_Up = null;
                 }
 
+                if (customKeyWin_Down != null && customKeyWin_Down.Visibility == Visibility.Visible)
+                {
+                    customKeyWin_Down.SaveCustomKey();
+                    customKeyWin_Down.Close();
+                }
                 customKeyWin_Down = new CustomKeyWindow(eCustomKeyType.Down);
                 customKeyWin_Down.Owner = this;
                 customKeyWin_Down.Show();
@@ -76,6 +81,11 @@ namespace CymeTia.View
                     customKeyWin_Down = null;
                 }
 
+                if (customKeyWin_Up != null && customKeyWin_Up.Visibility == Visibility.Visible)
+                {
+                    customKeyWin_Up.SaveCustomKey();
+                    customKeyWin_Up.Close();
+                }
                 customKeyWin_Up = new CustomKeyWindow(eCustomKeyType.Up);
                 customKeyWin_Up.Owner = this;
                 customKeyWin_Up.Show();
@@ -95,6 +105,11 @@ namespace CymeTia.View
                     customKeyWin_Down.Close();
                     customKeyWin_Down = null;
                 }
+                if (customKeyWin_Up != null && customKeyWin_Up.Visibility == Visibility.Visible)
+                {
+                    customKeyWin_Up.SaveCustomKey();
+                    customKeyWin_Up.Close();
+                }
                 customKeyWin_Up = new CustomKeyWindow(eCustomKeyType.Up);
                 customKeyWin_Up.Owner = this;
                 customKeyWin_Up.Show();
@@ -108,6 +123,11 @@ namespace CymeTia.View
                     customKeyWin_Up = null;
                 }
 
+                if (customKeyWin_Down != null && customKeyWin_Down.Visibility == Visibility.Visible)
+                {
+                    customKeyWin_Down.SaveCustomKey();
+                    customKeyWin_Down.Close();
+                }
                 customKeyWin_Down = new CustomKeyWindow(eCustomKeyType.Down);
                 customKeyWin_Down.Owner = this;
                 customKeyWin_Down.Show();
@@ -198,14 +218,15 @@ namespace CymeTia.View
                 TextBoxBlackTimeDelay.Text = TextBoxBlackTimeDelay.Text.Remove(TextBoxBlackTimeDelay.Text.Length - 1, 1);
                 TextBoxBlackTimeDelay.SelectionStart = TextBoxBlackTimeDelay.Text.Length;
             }
-            // Every non-digit found removes the last character, not the non-digit itself. Typing
-            // 12a leaves 12.
+            // The first non-digit found is removed; assigning Text re-enters this handler, which
+            // removes any further ones. Typing 1a2 leaves 12.
             foreach (var item in TextBoxBlackTimeDelay.Text)
             {
                 if (!char.IsDigit(item))
                 {
-                    TextBoxBlackTimeDelay.Text = TextBoxBlackTimeDelay.Text.Remove(TextBoxBlackTimeDelay.Text.Length - 1, 1);
+                    TextBoxBlackTimeDelay.Text = TextBoxBlackTimeDelay.Text.Remove(TextBoxBlackTimeDelay.Text.IndexOf(item), 1);
                     TextBoxBlackTimeDelay.SelectionStart = TextBoxBlackTimeDelay.Text.Length;
+                    break;
                 }
             }
 

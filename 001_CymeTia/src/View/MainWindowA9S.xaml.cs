@@ -16,7 +16,7 @@ namespace CymeTia.View
     {
         /// <summary>
         /// Only one editor, up or down, is kept open at a time. Each key button saves and closes
-        /// the other one before it opens its own.
+        /// any open editor, the other one or its own, before it opens its own.
         /// </summary>
         CustomKeyWindow customKeyWin_Up = null;
         CustomKeyWindow customKeyWin_Down = null;
@@ -39,8 +39,12 @@ namespace CymeTia.View
         /// <param name="e"></param>
         private void Window_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            // Lets the borderless content area move the window while a mouse button is held.
-            DragMove();
+            // Lets the borderless content area move the window while the left button is held.
+            // DragMove throws unless the left button is down, hence the check.
+            if (e.ChangedButton == MouseButton.Left)
+            {
+                DragMove();
+            }
         }
 
         /// <summary>
@@ -72,6 +76,11 @@ namespace CymeTia.View
                     customKeyWin_Up.Close();
                     customKeyWin_Up = null;
                 }
+                if (customKeyWin_Down != null && customKeyWin_Down.Visibility == System.Windows.Visibility.Visible)
+                {
+                    customKeyWin_Down.SaveCustomKey();
+                    customKeyWin_Down.Close();
+                }
                 customKeyWin_Down = new CustomKeyWindow(eCustomKeyType.Down);
                 customKeyWin_Down.Owner = this;
                 customKeyWin_Down.Show();
@@ -83,6 +92,11 @@ namespace CymeTia.View
                     customKeyWin_Down.SaveCustomKey();
                     customKeyWin_Down.Close();
                     customKeyWin_Down = null;
+                }
+                if (customKeyWin_Up != null && customKeyWin_Up.Visibility == System.Windows.Visibility.Visible)
+                {
+                    customKeyWin_Up.SaveCustomKey();
+                    customKeyWin_Up.Close();
                 }
                 customKeyWin_Up = new CustomKeyWindow(eCustomKeyType.Up);
                 customKeyWin_Up.Owner = this;
@@ -105,6 +119,11 @@ namespace CymeTia.View
                     customKeyWin_Down.Close();
                     customKeyWin_Down = null;
                 }
+                if (customKeyWin_Up != null && customKeyWin_Up.Visibility == System.Windows.Visibility.Visible)
+                {
+                    customKeyWin_Up.SaveCustomKey();
+                    customKeyWin_Up.Close();
+                }
                 customKeyWin_Up = new CustomKeyWindow(eCustomKeyType.Up);
                 customKeyWin_Up.Owner = this;
                 customKeyWin_Up.Show();
@@ -116,6 +135,11 @@ namespace CymeTia.View
                     customKeyWin_Up.SaveCustomKey();
                     customKeyWin_Up.Close();
                     customKeyWin_Up = null;
+                }
+                if (customKeyWin_Down != null && customKeyWin_Down.Visibility == System.Windows.Visibility.Visible)
+                {
+                    customKeyWin_Down.SaveCustomKey();
+                    customKeyWin_Down.Close();
                 }
                 customKeyWin_Down = new CustomKeyWindow(eCustomKeyType.Down);
                 customKeyWin_Down.Owner = this;
@@ -159,8 +183,9 @@ namespace CymeTia.View
             {
                 if (!(char.IsDigit(ch)))
                 {
-                    TextBoxTimeDelay.Text = TextBoxTimeDelay.Text.Remove(TextBoxTimeDelay.Text.Length - 1, 1);
+                    TextBoxTimeDelay.Text = TextBoxTimeDelay.Text.Remove(TextBoxTimeDelay.Text.IndexOf(ch), 1);
                     TextBoxTimeDelay.SelectionStart = TextBoxTimeDelay.Text.Length;
+                    break;
                 }
             }
             int rtn;
@@ -312,8 +337,9 @@ namespace CymeTia.View
             {
                 if (!(char.IsDigit(ch)))
                 {
-                    TextBoxBlackTimeDelay.Text = TextBoxBlackTimeDelay.Text.Remove(TextBoxBlackTimeDelay.Text.Length - 1, 1);
+                    TextBoxBlackTimeDelay.Text = TextBoxBlackTimeDelay.Text.Remove(TextBoxBlackTimeDelay.Text.IndexOf(ch), 1);
                     TextBoxBlackTimeDelay.SelectionStart = TextBoxBlackTimeDelay.Text.Length;
+                    break;
                 }
             }
             int rtn;

@@ -95,10 +95,11 @@ namespace CymeTia.View
         private void Timering_Tick_2(object sender, EventArgs e)
         {
             // Begin runs on every tick and restarts the flash. The 0.5 s fade plus its
-            // auto-reverse fills the one-second interval.
+            // auto-reverse fills the one-second interval. It is begun controllable so that
+            // Stop(this) can end it.
             if (story != null)
             {
-                story.Begin(this);
+                story.Begin(this, true);
             }
             // Starting from 3, the text shows 2s, 1s and 0s, and the close request comes on the
             // fourth tick.

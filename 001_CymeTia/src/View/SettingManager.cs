@@ -117,10 +117,11 @@ namespace CymeTia.View
             Helper.Screen.FormScreenUtil.UpdateChanageScreens();
             sysScreens = Helper.Screen.FormScreenUtil.GetSysScreens();//获取显示器列表
 
-            // Each call starts another endless polling thread.
+            // Each call starts another endless polling thread. It is a background thread, so it
+            // does not keep the process alive after the application closes.
             new Thread(()=> {
                 ShowPPTLogoWin();
-            }).Start();
+            }) { IsBackground = true }.Start();
         }
 
         /// <summary>
@@ -401,8 +402,9 @@ namespace CymeTia.View
             }
             // The capture is taken before any zoom window is shown, so the overlays do not appear
             // in the image.
+            // A failed capture returns null, and then no zoom window is opened.
             Bitmap bitmap = CaptureScreen();
-            if (sysScreens.Count > 0)
+            if (sysScreens.Count > 0 && bitmap != null)
             {
                 foreach (var winScreenInfo in sysScreens)//多屏显示
                 {
@@ -830,6 +832,11 @@ namespace CymeTia.View
                 // Captured before the blur windows are shown, for the same reason as in
                 // OpenFrmZoom. This bitmap is not disposed here.
                 Bitmap bitmap = CaptureScreen();
+                if (bitmap == null)
+                {
+                    // A failed capture opens no blur window.
+                    return;
+                }
                 foreach (var winScreenInfo in sysScreens)//多屏显示
                 {
                     FrmBlurWindow frmHighLight = new FrmBlurWindow(winScreenInfo, bitmap);

@@ -24,6 +24,7 @@ namespace CymeTia.View
             InitializeComponent();
             var g = Graphics.FromHwnd(IntPtr.Zero);
             var dpix = g.DpiX;
+            g.Dispose();
             // DPI of the screen device context over 96, e.g. 144 dpi gives 1.5.
             var ratioX = dpix / 96f;
 
@@ -37,13 +38,15 @@ namespace CymeTia.View
                 Width = 150;
                 Height = 150 * bitmap.Height / bitmap.Width;
             }
+            bitmap.Dispose();
 
             if (System.Windows.Forms.Screen.AllScreens.Length > 1)
             {
-                // Places the logo 20 past the scaled primary width, e.g. 1280 * 1.5 + 20 = 1940,
-                // and 20 below the second screen's top.
-                Left = SystemParameters.PrimaryScreenWidth * ratioX + 20;
-                Top = System.Windows.Forms.Screen.AllScreens[1].Bounds.Top + 20;
+                // Places the logo 20 right of and 20 below the second screen's top-left corner. Its
+                // bounds are in pixels, so they are divided by the DPI ratio into WPF units, e.g.
+                // 1920 / 1.5 + 20 = 1300.
+                Left = System.Windows.Forms.Screen.AllScreens[1].Bounds.Left / ratioX + 20;
+                Top = System.Windows.Forms.Screen.AllScreens[1].Bounds.Top / ratioX + 20;
             }
             else
             {
@@ -60,9 +63,11 @@ namespace CymeTia.View
         private void timer1_Tick(object sender, EventArgs e)
         {
             const int MOUSEEVENTF_LEFTDOWN = 0x0002;
-            // Fires once, 100 ms after construction; zero dx/dy without a move flag presses at the
-            // current cursor position.
+            const int MOUSEEVENTF_LEFTUP = 0x0004;
+            // Fires once, 100 ms after construction; zero dx/dy without a move flag clicks at the
+            // current cursor position, and the release keeps the button from staying held.
             WindowsApi.mouse_event(MOUSEEVENTF_LEFTDOWN, 0, 0, 0, 0);
+            WindowsApi.mouse_event(MOUSEEVENTF_LEFTUP, 0, 0, 0, 0);
             timer.Stop();
         }
     }

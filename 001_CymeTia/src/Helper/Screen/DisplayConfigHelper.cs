@@ -92,7 +92,7 @@ namespace CymeTia.Helper.Screen
                 DEVMODE deviceMode = NewDevMode();
                 // The return value is not checked, so a failed read leaves the position and size
                 // from NewDevMode in the entry.
-                User_32.EnumDisplaySettings(d.DeviceName, -2, ref deviceMode);
+                User_32.EnumDisplaySettings(d.DeviceName, -1, ref deviceMode);
                 screens.Add(new WinScreenSize(d.DeviceName, deviceMode.dmPosition.x, deviceMode.dmPosition.y, (int)deviceMode.dmPelsWidth, (int)deviceMode.dmPelsHeight, (int)d.StateFlags));
             });
             return screens;

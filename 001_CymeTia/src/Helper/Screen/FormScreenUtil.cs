@@ -111,7 +111,7 @@ namespace CymeTia.Helper.Screen
         {
             // Indexing the first entry throws when the list is empty, so Init or
             // UpdateChanageScreens must have run with at least one monitor.
-            DisplayInfo ptRet = _ptScreen[0];//默认获取主屏
+            DisplayInfo ptRet = _ptScreen.Find(p => p.bPrimary) ?? _ptScreen[0];//默认获取主屏
             foreach (DisplayInfo item in _ptScreen)
             {
                 if (dwId == item.dwId)
@@ -132,7 +132,7 @@ namespace CymeTia.Helper.Screen
         /// <remarks>不会返回null</remarks>
         public static DisplayInfo GetPointDisPlayInfo(int x, int y)
         {
-            DisplayInfo ptRet = _ptScreen[0];//默认获取主屏
+            DisplayInfo ptRet = _ptScreen.Find(p => p.bPrimary) ?? _ptScreen[0];//默认获取主屏
             foreach (DisplayInfo item in _ptScreen)
             {
                 if (IsInRectangle(item.rcScreen, new System.Drawing.Point(x, y)))

@@ -25,6 +25,7 @@ namespace CymeTia.View.Msg
             // At 144 DPI the factor is 0.667.
             System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(IntPtr.Zero);
             double dDpiWidthFactor = 96.0 / g.DpiX;
+            g.Dispose();
 
             this.Top = 0;
             if (System.Windows.Forms.Screen.AllScreens.Count() > 0)

@@ -41,7 +41,9 @@ namespace CymeTia.View.Msg
             }
             
              
-              Height = Grid_Content.ActualHeight;
+              // Layout has not run yet, so the content is measured at the chosen width first.
+              Grid_Content.Measure(new Size(Width, double.PositiveInfinity));
+              Height = Grid_Content.DesiredSize.Height;
 
             //timer
             timer = new DispatcherTimer();
