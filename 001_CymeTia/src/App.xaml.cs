@@ -90,9 +90,9 @@ namespace CymeTia
         {
             if (!GetMutex())
             {
-                StartPipeClient();
-                // Exits before base.OnStartup, so this copy never opens a window and sends only
-                // the fixed text, not its arguments.
+                StartPipeClient(e.Args);
+                // Exits before base.OnStartup, so this copy never opens a window; a record file it
+                // was given is sent to the first copy, which opens it.
                 Environment.Exit(0);
             }
             else
@@ -126,7 +126,7 @@ namespace CymeTia
             return isFisrt;
         }
 
-        private void StartPipeClient()
+        private void StartPipeClient(string[] args)
         {
             var npc = new NamedPipeClientStream(".", "CymeTia", PipeDirection.InOut);
             // Connect has no timeout, so this blocks until a server on pipe "CymeTia" accepts the
@@ -135,7 +135,7 @@ namespace CymeTia
             try
             {
                 var sr = new System.IO.StreamWriter(npc);
-                sr.WriteLine("CymeTia");
+                sr.WriteLine(args.Length > 0 ? System.IO.Path.GetFullPath(args[0]) : "CymeTia");
                 sr.Flush();
             }
             finally
@@ -145,7 +145,7 @@ namespace CymeTia
         }
 
         /// <summary>
-        /// 第一个程序的管道服务：后来的程序连接时把主窗口带到前面
+        /// 第一个程序的管道服务：后来的程序连接时把主窗口带到前面，或打开它带来的记录文件
         /// </summary>
         private void StartPipeServer()
         {
@@ -156,9 +156,16 @@ namespace CymeTia
                     using (var server = new NamedPipeServerStream("CymeTia", PipeDirection.InOut))
                     {
                         server.WaitForConnection();
-                        new System.IO.StreamReader(server).ReadLine();
+                        string line = new System.IO.StreamReader(server).ReadLine();
                         Dispatcher.BeginInvoke(new Action(() =>
                         {
+                            // 后来的程序带着记录文件启动时，打开这个文件
+                            if (line != "CymeTia")
+                            {
+                                inPutFilePath = line;
+                                new ShowRecordWindow().Show();
+                                return;
+                            }
                             Window window = Current.MainWindow;
                             if (window == null)
                                 return;

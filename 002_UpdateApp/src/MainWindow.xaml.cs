@@ -67,7 +67,10 @@ namespace UpdateApp
                             circleProgressBar.CurrentValue1 = 0.1;
                         }));
                         //下载文件
-                        this.HttpDownload(App.downLoadFilePath, outPath);
+                        if (!this.HttpDownload(App.downLoadFilePath, outPath))
+                        {
+                            throw new WebException((Thread.CurrentThread.CurrentUICulture.Name.ToLower() == "zh-cn" ? "下载失败：" : "Download failed: ") + App.downLoadFilePath);
+                        }
                         circleProgressBar.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() =>
                         {
                             circleProgressBar.CurrentValue1 = 0.2;
@@ -83,21 +86,27 @@ namespace UpdateApp
                         Thread.Sleep(100);
                         //拷贝文件到程序目录
                         double step = Math.Round(0.7 / (fileArr.Count - 1), 2);
+                        Exception copyError = null;
                         for (int i = 0; i < fileArr.Count; i++)
                         {
                             try
                             {
-                                var len = fileArr[i].LastIndexOf("Download");
-                                string fileToDown = fileArr[i].Substring(len + 8);
+                                string fileToDown = fileArr[i].Substring(downloadPath.Length);
+                                Directory.CreateDirectory(Path.GetDirectoryName(Environment.CurrentDirectory + fileToDown));
                                 File.Copy(fileArr[i], Environment.CurrentDirectory + fileToDown, true);
                                 File.Delete(fileArr[i]);
                             }
-                            catch (Exception) { }
+                            catch (Exception ex) { copyError = copyError ?? ex; }
                             circleProgressBar.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() =>
                             {
                                 circleProgressBar.CurrentValue1 += step;
                             }));
                             Thread.Sleep(50);//for test
+                        }
+                        //有文件未能更新时报错，不启动程序
+                        if (copyError != null)
+                        {
+                            throw copyError;
                         }
                         circleProgressBar.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() =>
                         {
@@ -118,10 +127,11 @@ namespace UpdateApp
         #region Http下载文件
         public bool HttpDownload(string url, string path)
         {
+            FileStream outStream = null;
             try
             {
                 // 设置参数
-                FileStream outStream = new FileStream(path, System.IO.FileMode.Append, System.IO.FileAccess.Write, FileShare.ReadWrite);
+                outStream = new FileStream(path, System.IO.FileMode.Append, System.IO.FileAccess.Write, FileShare.ReadWrite);
                 HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
                 HttpWebResponse response = request.GetResponse() as HttpWebResponse;
                 Stream responseStream = response.GetResponseStream();
@@ -138,6 +148,7 @@ namespace UpdateApp
             }
             catch (Exception)
             {
+                outStream?.Close();
                 return false;
             }
         }

@@ -15,6 +15,7 @@ namespace CymeTia.Helper
             if (regKey == null)
             {
                 InitializeKeys();
+                regKey.Close();
                 return;
             }
           
@@ -168,6 +169,7 @@ namespace CymeTia.Helper
         {
             if (regKey is null) return;
             regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(regItem);
+            regKey?.Close();
             regKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regItem);
             regKey.SetValue(key, value);
             regKey.Close();
@@ -194,6 +196,7 @@ namespace CymeTia.Helper
 
         private static void InitializeKeys()
         {
+            regKey?.Close();
             regKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regItem);
 
             if (APSla.CoolMainContent.DeviceModel == eDevicemodel.A9 || APSla.CoolMainContent.DeviceModel == eDevicemodel.A9M ||
@@ -295,6 +298,7 @@ namespace CymeTia.Helper
 
             regKey.SetValue("Language", CommonViewModel.Current.language);
 
+            regKey.Close();
             regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(regItem);
         }
     }

@@ -401,7 +401,9 @@ namespace CymeTia.View.Http
                     }
                     // The flag is cleared after any parsed response, success or server error.
                     // Later navigations are then ignored until another QR page load sets it again.
+                    // The redirect itself is cancelled, so its page never reaches web_LoadCompleted.
                     bShowQRcode = false;
+                    e.Cancel = true;
                 }
 
             }
