@@ -66,6 +66,40 @@ namespace CymeTia.Tests
         }
 
         [Fact]
+        public void CountAfterAnotherUserSignsInSavesThatUsersList()
+        {
+            MeetRecordManagement db = new MeetRecordManagement();
+            db.MeetRecordInfoList.Add(MakeRecord("a", "1.jpg"));
+            db.SaveToDB();
+
+            CoolMainContent.ElririaLoginUserRecordPath = Directory.CreateDirectory(Path.Combine(root, "next")).FullName;
+            MeetRecordManagement next = new MeetRecordManagement();
+            next.MeetRecordInfoList.Add(MakeRecord("b", "1.jpg"));
+            next.MeetRecordInfoList.Add(MakeRecord("c", "1.jpg"));
+            next.SaveToDB();
+
+            Assert.Equal("2", db.GetNewRecordNumber());
+            db.DeleteMeetRecord(new MeetRecordInfo { folderId = Path.Combine(root, "b") });
+            Assert.Equal(new[] { "c" }, new MeetRecordManagement().MeetRecordInfoList.Select(r => r.title));
+        }
+
+        [Fact]
+        public void EmptyDbFileReadsAsNoRecords()
+        {
+            File.WriteAllText(root + @"\db.json", "");
+            Assert.Empty(new MeetRecordManagement().MeetRecordInfoList);
+        }
+
+        [Fact]
+        public void FailedServerDownloadLeavesNoFile()
+        {
+            // GetRecordFile downloads only files that do not exist yet.
+            string file = Path.Combine(root, "1000.png");
+            new ServerRecordViewModel().DownLoadFile(file, "https://api.meeting-records.example/public/no-such-file.png");
+            Assert.False(File.Exists(file));
+        }
+
+        [Fact]
         public void VoiceRecordScreensGetTheirTimeFromTheFirstScreen()
         {
             LocalRecordViewModel vm = new LocalRecordViewModel();

@@ -1,11 +1,16 @@
+using CymeTia.Common.APSla;
 using CymeTia.Helper;
+using CymeTia.Langs.Localization;
 using CymeTia.Model.Entity.Request;
 using CymeTia.Model.Entity.Response;
 using CymeTia.Model.Entity.Response.Record;
+using CymeTia.ViewModel;
 using Newtonsoft.Json;
 using ServiceStub;
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Threading;
 using Xunit;
 
 namespace CymeTia.Tests
@@ -145,6 +150,56 @@ namespace CymeTia.Tests
             Assert.Equal("200", Parse<BaseResponse>(http.CancelMeetingPassword(url + "cancel_password", token, meetId)).code);
             Assert.True(Parse<GetServerRecordFolderResponse>(http.GetRecordFile(Records + "self-folder", token)).data.Single().show);
             Assert.Equal("401", Parse<GetServerRecordFolderResponse>(http.GetRecordFile(Records + "self-folder", "bad-token")).code);
+        }
+
+        [Fact]
+        public void QrSignInStopsPollingWhenTheCodeExpires()
+        {
+            int polls = 0;
+            StandInServer expired = new StandInServer("http://127.0.0.1:5093/connect/l/");
+            expired.Handlers.Add(ctx =>
+            {
+                Interlocked.Increment(ref polls);
+                StandInServer.Write(ctx, 200, "text/javascript", Encoding.UTF8.GetBytes("window.wx_errcode=402;window.wx_code='';"));
+                return true;
+            });
+            expired.Start();
+            try
+            {
+                WechatLoginHelper helper = new WechatLoginHelper(null);
+                helper.GetWechatLoginQRUrl("<img src=\"/connect/qrcode/u1\"/>");
+                helper.GetLoginCode();
+                Thread.Sleep(1500);
+                Assert.Equal(1, polls);
+            }
+            finally
+            {
+                expired.Stop();
+            }
+        }
+
+        [Fact]
+        public void DeviceBindingWithANonJsonReplyIsOnlyLogged()
+        {
+            if (CommonViewModel.Current.LanguageDefn == null)
+            {
+                CommonViewModel.Current.language = "en_us";
+                CommonViewModel.Current.LanguageDefn = new UILanguageDefn("en_us");
+            }
+            StandInServer html = new StandInServer("http://127.0.0.1:5093/device/binding_device/");
+            html.Handlers.Add(ctx => { StandInServer.Write(ctx, 502, "text/html", Encoding.UTF8.GetBytes("<html>Bad Gateway</html>")); return true; });
+            html.Start();
+            try
+            {
+                LoginViewModel vm = CoolMainContent.loginViewModel = new LoginViewModel { DeviceSn = "SN1" };
+                vm.userInfoResponse = new UserInfoResponse { access_token = "t", user_info = new UserInfo { id = "1" } };
+                // LoginSuccess's polling thread calls this; an exception there would end the program.
+                vm.BingDevice();
+            }
+            finally
+            {
+                html.Stop();
+            }
         }
     }
 }

@@ -115,12 +115,16 @@ namespace CymeTia.Helper
                     var request = new RestRequest(Method.GET);
                     IRestResponse response = client.Execute(request);
 
-                    Regex regex = new Regex(@"window.wx_errcode=(\d+);window.wx_code='(\S+?)';");
+                    Regex regex = new Regex(@"window.wx_errcode=(\d+);window.wx_code='(\S*?)';");
 
                     var match = regex.Match(response.Content);
                     var err_code = match.Groups[1].Value;
-                    //408未扫码 405 已扫码
+                    //408未扫码 405 已扫码 402 二维码已过期 403 用户已取消
 
+                    if (err_code == "402" || err_code == "403")
+                    {
+                        break;
+                    }
                     if (err_code == "405")
                     {
                         CODE = match.Groups[2].Value;
@@ -131,6 +135,7 @@ namespace CymeTia.Helper
                     Thread.Sleep(300);
                 }
             });
+            thread.IsBackground = true;
             thread.Start();
         }
 

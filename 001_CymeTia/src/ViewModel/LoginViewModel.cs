@@ -59,6 +59,9 @@ namespace CymeTia.ViewModel
         /// <param name="e"></param>
         private void antilostHandle(object source, ElapsedEventArgs e)
         {
+            //定时器已停止（如登录成功已复位）时，忽略已排队的这次触发
+            if (!aTimer.Enabled)
+                return;
             Content = string.Format("{0}s", second);//动态修改button上的值
             second--;
             if (second == 0)
@@ -291,6 +294,7 @@ namespace CymeTia.ViewModel
             catch (Exception e)
             {
                 LogHelper.Info(this.GetType(), e.Message);
+                TimerMessageBox.Show(null, CommonViewModel.Current.LanguageDefn.GetTextValue("Text_RequestFail"));
                 return false;
             }
         }
@@ -348,6 +352,7 @@ namespace CymeTia.ViewModel
             catch (Exception e)
             {
                 LogHelper.Info(this.GetType(), e.Message);
+                TimerMessageBox.Show(null, CommonViewModel.Current.LanguageDefn.GetTextValue("Text_RequestFail"));
                 return false;
             }
         }
@@ -442,6 +447,7 @@ namespace CymeTia.ViewModel
                     Thread.Sleep(1000);
                 }
             });
+            bingDeviceTask.IsBackground = true;
             bingDeviceTask.Start();
         }
 
@@ -512,19 +518,26 @@ namespace CymeTia.ViewModel
 
         public void BingDevice()
         {
-            BingDeviceRequest req = new BingDeviceRequest();
-            req.device_id = CoolMainContent.loginViewModel.DeviceSn;
-            req.user_id = CoolMainContent.loginViewModel.userInfoResponse.user_info.id;
-            String response = HttpHelper.GetInstance().BingDevice("https://api.laserhub.example/device/binding_device", userInfoResponse.access_token, req);
-            BaseResponse resp = (BaseResponse)JsonConvert.DeserializeObject(response, typeof(BaseResponse));
-            if (resp == null)
-                return;
-            if (resp.code == "200")
+            try
             {
-                LogHelper.Info(this.GetType(), "设备绑定成功");
-                return;
+                BingDeviceRequest req = new BingDeviceRequest();
+                req.device_id = CoolMainContent.loginViewModel.DeviceSn;
+                req.user_id = CoolMainContent.loginViewModel.userInfoResponse.user_info.id;
+                String response = HttpHelper.GetInstance().BingDevice("https://api.laserhub.example/device/binding_device", userInfoResponse.access_token, req);
+                BaseResponse resp = (BaseResponse)JsonConvert.DeserializeObject(response, typeof(BaseResponse));
+                if (resp == null)
+                    return;
+                if (resp.code == "200")
+                {
+                    LogHelper.Info(this.GetType(), "设备绑定成功");
+                    return;
+                }
+                LogHelper.Info(this.GetType(), resp.error);
             }
-            LogHelper.Info(this.GetType(), resp.error);
+            catch (Exception e)
+            {
+                LogHelper.Info(this.GetType(), e.Message);
+            }
         }
 
         public bool SubmitBug(String content)

@@ -19,7 +19,8 @@ namespace CymeTia.ViewModel
     {
         /// <summary>
         /// The path is fixed from the signed-in user when the instance is built; GetNewRecordNumber
-        /// rebuilds it, and later saves and reads use the rebuilt path.
+        /// rebuilds it and, when the user has changed, re-reads the list, so later saves and reads
+        /// use the rebuilt path and that user's list.
         /// </summary>
         private string dbPath = CoolMainContent.ElririaLoginUserRecordPath + @"\db.json";
         private static MeetRecordManagement _instance;
@@ -104,8 +105,14 @@ namespace CymeTia.ViewModel
         /// <returns></returns>
         public string GetNewRecordNumber()
         {
-            // Re-reading the login path lets the count follow whichever user is signed in now.
-            dbPath = CoolMainContent.ElririaLoginUserRecordPath + @"\db.json";
+            // Re-reading the login path lets the count follow whichever user is signed in now; the
+            // in-memory list follows too, so it is never saved over another user's db.json.
+            string userDbPath = CoolMainContent.ElririaLoginUserRecordPath + @"\db.json";
+            if (userDbPath != dbPath)
+            {
+                dbPath = userDbPath;
+                ReadDB();
+            }
             List<MeetRecordInfo> tempCloudFolderList = new List<MeetRecordInfo>();
             if (File.Exists(dbPath))
             {
@@ -168,7 +175,7 @@ namespace CymeTia.ViewModel
                 }
                 else
                 {
-                    MeetRecordInfoList = null;
+                    MeetRecordInfoList = new ObservableCollection<MeetRecordInfo>();
                 }
             }
         }

@@ -125,7 +125,7 @@ namespace CymeTia.ViewModel
             this.tempInfoList.Clear();
             GC.Collect();
             var ret = (GetServerRecordFolderResponse)JsonConvert.DeserializeObject(HttpHelper.GetInstance().GetRecordFile("https://api.meeting-records.example/public/self-folder", CoolMainContent.loginViewModel.userInfoResponse.access_token), typeof(GetServerRecordFolderResponse));
-            if (ret.code == "200")
+            if (ret != null && ret.code == "200")
             {
 
                 for (int i = 0; i < ret.data.Count(); i++)
@@ -152,7 +152,7 @@ namespace CymeTia.ViewModel
             }
             else
             {
-                MessageBox.Show(ret.message, "ElriRia", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                MessageBox.Show(ret != null ? ret.message : CommonViewModel.Current.LanguageDefn.GetTextValue("Text_RequestFail"), "ElriRia", MessageBoxButton.OK, MessageBoxImage.Asterisk);
             }
         }
 
@@ -161,7 +161,7 @@ namespace CymeTia.ViewModel
             var detail = Math.Round((100.0 / this.tempInfoList.Count), 3);
             for (int i = 0; i < this.tempInfoList.Count; i++)
             {
-                this.tempInfoList[i].thumbnail = GetRecordFile(this.tempInfoList[i].meetId)[0].filePath;
+                this.tempInfoList[i].thumbnail = GetRecordFile(this.tempInfoList[i].meetId).FirstOrDefault()?.filePath;
                 double value = Math.Ceiling((i + 1) * detail);
                 tb.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(delegate
                 {
@@ -208,11 +208,12 @@ namespace CymeTia.ViewModel
                     }
                 }
                 else {
-                    MessageBox.Show(ret.message, "ElriRia", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    MessageBox.Show(ret != null ? ret.message : CommonViewModel.Current.LanguageDefn.GetTextValue("Text_RequestFail"), "ElriRia", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 }
             }
             catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "ElriRia", MessageBoxButton.OK, MessageBoxImage.Asterisk);
             }
             return fileInfoList;
         }
@@ -236,7 +237,7 @@ namespace CymeTia.ViewModel
             }
             else
             {
-                MessageBox.Show(ret.error, "ElriRia");
+                MessageBox.Show(ret != null ? ret.error : CommonViewModel.Current.LanguageDefn.GetTextValue("Text_RequestFail"), "ElriRia");
                 return false;
             }
         }
@@ -347,56 +348,56 @@ namespace CymeTia.ViewModel
                                     Thread thread = new Thread(delegate ()
                                     {
                                         //吧线程要做的事放这里  
-                                        Application.Current.Dispatcher.Invoke(new Action(delegate
+                                        this.ProgressBarVisibility = true;
+                                        this.ProgressBarValue = 0;
+                                        string dstPath = fbd.SelectedPath;
+                                        int selCount = this.MeetRecordInfoList.Where(p => p.bSelected == true).Count();
+                                        int detail = selCount > 0 ? 100 / selCount : 0;
+                                        for (int i = 0; i < this.MeetRecordInfoList.Count; i++)
                                         {
-                                            this.ProgressBarVisibility = true;
-                                            this.ProgressBarValue = 0;
-                                            string dstPath = fbd.SelectedPath;
-                                            int selCount = this.MeetRecordInfoList.Where(p => p.bSelected == true).Count();
-                                            int detail = selCount > 0 ? 100 / selCount : 0;
-                                            for (int i = 0; i < this.MeetRecordInfoList.Count; i++)
+                                            if (this.MeetRecordInfoList[i].bSelected)
                                             {
-                                                if (this.MeetRecordInfoList[i].bSelected)
+                                                ObservableCollection<RecordFileInfo> fileInfoList = GetRecordFile(this.MeetRecordInfoList[i].meetId);
+
+                                                string tempPath = System.IO.Path.GetTempPath() + "elriria\\";
+                                                if (!Directory.Exists(tempPath))
                                                 {
-                                                    ObservableCollection<RecordFileInfo> fileInfoList = GetRecordFile(this.MeetRecordInfoList[i].meetId);
-
-                                                    string tempPath = System.IO.Path.GetTempPath() + "elriria\\";
-                                                    if (!Directory.Exists(tempPath))
+                                                    Directory.CreateDirectory(tempPath);
+                                                }
+                                                string strDir = tempPath + this.MeetRecordInfoList[i].meetId;
+                                                if (!Directory.Exists(strDir))
+                                                {
+                                                    Directory.CreateDirectory(strDir);
+                                                }
+                                                for (int j = 0; j < fileInfoList.Count; j++)
+                                                {
+                                                    string destPath = strDir + "\\" + Path.GetFileName(fileInfoList[j].filePath);
+                                                    if (File.Exists(fileInfoList[j].filePath))
                                                     {
-                                                        Directory.CreateDirectory(tempPath);
+                                                        File.Copy(fileInfoList[j].filePath, destPath, true);
                                                     }
-                                                    string strDir = tempPath + this.MeetRecordInfoList[i].meetId;
-                                                    if (!Directory.Exists(strDir))
-                                                    {
-                                                        Directory.CreateDirectory(strDir);
-                                                    }
-                                                    for (int j = 0; j < fileInfoList.Count; j++)
-                                                    {
-                                                        string destPath = strDir + "\\" + Path.GetFileName(fileInfoList[j].filePath);
-                                                        DownLoadFile(destPath, fileInfoList[j].filePath);
-                                                    }
+                                                }
 
-                                                    string strTitle = this.MeetRecordInfoList[i].title;
-                                                    strTitle = strTitle.Replace(':', '.');
-                                                    string zipTempPath = tempPath + strTitle + ".zip";
+                                                string strTitle = this.MeetRecordInfoList[i].title;
+                                                strTitle = CommonFunction.ReplaceBadCharOfFileName(strTitle.Replace(':', '.'));
+                                                string zipTempPath = tempPath + strTitle + ".zip";
 
 
-                                                    if (Directory.Exists(strDir))
-                                                    {
-                                                        ZipHelper.ZipDir(strDir, zipTempPath, 5, CoolMainContent.zipPassword);
-                                                    }
-
+                                                if (Directory.Exists(strDir))
+                                                {
+                                                    ZipHelper.ZipDir(strDir, zipTempPath, 5, CoolMainContent.zipPassword);
                                                     System.IO.File.Copy(zipTempPath, dstPath + "\\" + strTitle + ".asgx", true);
                                                     System.IO.File.Delete(zipTempPath);
-                                                    CommonFunction.DeleteDir(strDir);
-
-                                                    this.ProgressBarValue += detail;
-                                                    Thread.Sleep(100);
                                                 }
+
+                                                CommonFunction.DeleteDir(strDir);
+
+                                                this.ProgressBarValue += detail;
+                                                Thread.Sleep(100);
                                             }
-                                            this.ProgressBarValue = 100;
-                                            this.ProgressBarVisibility = false;
-                                        }), new object[0]);
+                                        }
+                                        this.ProgressBarValue = 100;
+                                        this.ProgressBarVisibility = false;
                                     });
                                     thread.Start();
                                 }
@@ -413,6 +414,7 @@ namespace CymeTia.ViewModel
         #region
         public void DownLoadFile(string destPath, string url)
         {
+            bool bDownloaded;
             using (var writer = File.OpenWrite(destPath))
             {
                 var client = new RestClient(HttpHelper.StandInUrl(url));
@@ -425,7 +427,13 @@ namespace CymeTia.ViewModel
                     }
 
                 };
-                var response = client.DownloadData(request);
+                var response = client.Execute(request);
+                bDownloaded = response.IsSuccessful;
+            }
+            // 下载失败或中断时删除残缺文件，下次会重新下载
+            if (!bDownloaded)
+            {
+                File.Delete(destPath);
             }
         }
         #endregion
