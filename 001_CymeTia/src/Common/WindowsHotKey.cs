@@ -44,5 +44,23 @@ namespace CymeTia.Common
 
         [DllImport("user32.dll", SetLastError = true)]
         public static extern bool RegisterHotKey(IntPtr hWnd, int id, KeyModifiers fsModifiers, int vk);
+
+        [DllImport("user32.dll")]
+        private static extern bool UnregisterHotKey(IntPtr hWnd, int id);
+
+        [DllImport("kernel32.dll")]
+        private static extern ushort GlobalDeleteAtom(ushort nAtom);
+
+        /// <summary>
+        /// 窗口关闭时注销它注册的热键，并删除作为热键 id 的原子
+        /// </summary>
+        public static void UnregisterHotKeys(IntPtr hWnd, params int[] ids)
+        {
+            foreach (int id in ids)
+            {
+                UnregisterHotKey(hWnd, id);
+                GlobalDeleteAtom((ushort)id);
+            }
+        }
     }
 }

@@ -25,7 +25,9 @@ namespace CymeTia.View
             _DisplayInfo = displayinfo;
 
             // 设备像素换算为 WPF 单位
-            double scale = 96.0 / System.Drawing.Graphics.FromHwnd(IntPtr.Zero).DpiX;
+            double scale;
+            using (System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
+                scale = 96.0 / g.DpiX;
             Left = displayinfo.rcScreen.X * scale;
             Top = displayinfo.rcScreen.Y * scale;
             Width = displayinfo.rcScreen.Width * scale;
@@ -44,6 +46,12 @@ namespace CymeTia.View
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             RegisterHotKey();
+        }
+
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            //注销热键
+            WindowsHotKey.UnregisterHotKeys(new WindowInteropHelper(this).Handle, hotkeyEsc, hotkeyBackSpace, hotkeyEnter, hotkeySpace);
         }
 
         private void RegisterHotKey()

@@ -52,7 +52,7 @@ namespace CymeTia.View
         {
             //窗口不获取焦点，翻页键仍发给放映窗口
             var hwnd = (new WindowInteropHelper(this)).Handle;
-            WindowsApi.SetWindowLong(hwnd, -20, (IntPtr)0x08000000);
+            WindowsApi.SetWindowLong(hwnd, -20, (IntPtr)(WindowsApi.GetWindowLong(hwnd, -20) | 0x08000000));
             StartMouseDownTimer();
         }
 

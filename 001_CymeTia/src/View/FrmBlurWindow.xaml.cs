@@ -6,7 +6,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -24,12 +23,6 @@ namespace CymeTia.View
     public partial class FrmBlurWindow : Window
     {
         private const int WM_MBUTTONDOWN = 0x0207;
-
-        [DllImport("user32.dll")]
-        private static extern bool UnregisterHotKey(IntPtr hWnd, int id);
-
-        [DllImport("kernel32.dll")]
-        private static extern ushort GlobalDeleteAtom(ushort nAtom);
 
         CymeTia.Common.KeyboardHook _keyboardHook = null;
         int hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight;
@@ -244,12 +237,7 @@ namespace CymeTia.View
         private void thisWindow_Closing(object sender, CancelEventArgs e)
         {
             //注销热键
-            IntPtr hwnd = new WindowInteropHelper(this).Handle;
-            foreach (int hotkey in new[] { hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight })
-            {
-                UnregisterHotKey(hwnd, hotkey);
-                GlobalDeleteAtom((ushort)hotkey);
-            }
+            WindowsHotKey.UnregisterHotKeys(new WindowInteropHelper(this).Handle, hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight);
         }
 
         private void RegisterHotKey()

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -37,12 +36,6 @@ namespace CymeTia.View
 
         //鼠标是否点击追光
         private bool isMove = false;
-
-        [DllImport("user32.dll")]
-        private static extern bool UnregisterHotKey(IntPtr hWnd, int id);
-
-        [DllImport("kernel32.dll")]
-        private static extern ushort GlobalDeleteAtom(ushort nAtom);
 
         #endregion
 
@@ -274,12 +267,7 @@ namespace CymeTia.View
         private void thisWindow_Closing(object sender, CancelEventArgs e)
         {
             //注销热键
-            IntPtr hwnd = new WindowInteropHelper(this).Handle;
-            foreach (int hotkey in new[] { hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight })
-            {
-                UnregisterHotKey(hwnd, hotkey);
-                GlobalDeleteAtom((ushort)hotkey);
-            }
+            WindowsHotKey.UnregisterHotKeys(new WindowInteropHelper(this).Handle, hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight);
         }
 
         /// <summary>

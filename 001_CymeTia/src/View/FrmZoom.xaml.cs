@@ -31,12 +31,6 @@ namespace CymeTia.View
 
         [DllImport("gdi32.dll")]
         public static extern bool DeleteObject(IntPtr hObject);
-
-        [DllImport("user32.dll")]
-        public static extern bool UnregisterHotKey(IntPtr hWnd, int id);
-
-        [DllImport("kernel32.dll")]
-        public static extern ushort GlobalDeleteAtom(ushort nAtom);
         #endregion
 
         private int hotkeyEsc;//添加按下Esc的热键 
@@ -207,12 +201,7 @@ namespace CymeTia.View
         private void thisWindow_Closing(object sender, CancelEventArgs e)
         {
             //注销热键
-            IntPtr hwnd = new WindowInteropHelper(this).Handle;
-            foreach (int hotkey in new[] { hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight })
-            {
-                UnregisterHotKey(hwnd, hotkey);
-                GlobalDeleteAtom((ushort)hotkey);
-            }
+            WindowsHotKey.UnregisterHotKeys(new WindowInteropHelper(this).Handle, hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight);
         }
 
         public int Rate

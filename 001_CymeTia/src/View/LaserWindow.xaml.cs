@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using CymeTia.Common;
@@ -33,15 +32,6 @@ namespace CymeTia.View
 
         public DisplayInfo _DisplayInfo;
         double dpixRatio;
-
-        [DllImport("user32.dll")]
-        private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
-
-        [DllImport("user32.dll")]
-        private static extern bool UnregisterHotKey(IntPtr hWnd, int id);
-
-        [DllImport("kernel32.dll")]
-        private static extern ushort GlobalDeleteAtom(ushort nAtom);
 
         public LaserWindow(DisplayInfo displayinfo)
 		{
@@ -110,12 +100,7 @@ namespace CymeTia.View
         private void LaserXWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             //注销热键
-            var hwnd = (new WindowInteropHelper(this)).Handle;
-            foreach (int hotkey in new[] { hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight })
-            {
-                UnregisterHotKey(hwnd, hotkey);
-                GlobalDeleteAtom((ushort)hotkey);
-            }
+            WindowsHotKey.UnregisterHotKeys(new WindowInteropHelper(this).Handle, hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight);
             GC.Collect();
         }
         public void UpdateColor()
@@ -140,7 +125,7 @@ namespace CymeTia.View
         {
             var hwnd = (new WindowInteropHelper(this)).Handle;
             //设置窗口无焦点 (GWL_EXSTYLE, WS_EX_NOACTIVATE)
-            WindowsApi.SetWindowLong(hwnd, -20, (IntPtr)(GetWindowLong(hwnd, -20) | 0x08000000));
+            WindowsApi.SetWindowLong(hwnd, -20, (IntPtr)(WindowsApi.GetWindowLong(hwnd, -20) | 0x08000000));
         }
 
         private void RegisterHotKey()

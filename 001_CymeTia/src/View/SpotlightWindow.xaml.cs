@@ -4,7 +4,6 @@ using CymeTia.Helper;
 using CymeTia.Model;
 using System;
 using System.Drawing.Imaging;
-using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -44,16 +43,6 @@ namespace CymeTia.View
         int hotkeyRight;
         KeyboardHook _keyboardHook;
         static double dpixRatio;
-
-        [DllImport("user32.dll")]
-        private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
-
-        [DllImport("user32.dll")]
-        private static extern bool UnregisterHotKey(IntPtr hWnd, int id);
-
-        [DllImport("kernel32.dll")]
-        private static extern ushort GlobalDeleteAtom(ushort nAtom);
-
         public SpotlightWindow()
         {
             InitializeComponent();
@@ -132,12 +121,7 @@ namespace CymeTia.View
             // The hook and the hotkeys are system-wide, so they are released however the window
             // closes: by a hooked key, a hotkey, a click or KeyDown.
             _keyboardHook.UninstallHook();
-            IntPtr hwnd = new WindowInteropHelper(this).Handle;
-            foreach (int hotkey in new[] { hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight })
-            {
-                UnregisterHotKey(hwnd, hotkey);
-                GlobalDeleteAtom((ushort)hotkey);
-            }
+            WindowsHotKey.UnregisterHotKeys(new WindowInteropHelper(this).Handle, hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight);
             GC.Collect();
         }
         
@@ -172,7 +156,7 @@ namespace CymeTia.View
             int nIndex1 = GWL_EXSTYLE;
             // Added to the current extended style, which keeps WS_EX_LAYERED (AllowsTransparency)
             // and WS_EX_TOPMOST.
-            IntPtr dwNewLong = (IntPtr)(GetWindowLong(hwnd, nIndex1) | WS_EX_NOACTIVATE);
+            IntPtr dwNewLong = (IntPtr)(WindowsApi.GetWindowLong(hwnd, nIndex1) | WS_EX_NOACTIVATE);
             WindowsApi.SetWindowLong(hwnd, nIndex1, dwNewLong);
         }
 

@@ -37,17 +37,6 @@ namespace CymeTia.View
         [DllImport("user32.dll")]
         public static extern int SetWindowLong(IntPtr hWnd, int nIndex, IntPtr dwNewLong);
 
-        //读取窗口参数
-        [DllImport("user32.dll")]
-        public static extern int GetWindowLong(IntPtr hWnd, int nIndex);
-
-        //注销热键
-        [DllImport("user32.dll")]
-        public static extern bool UnregisterHotKey(IntPtr hWnd, int id);
-
-        //删除全局原子
-        [DllImport("kernel32.dll")]
-        public static extern ushort GlobalDeleteAtom(ushort nAtom);
 
         #endregion
 
@@ -166,12 +155,7 @@ namespace CymeTia.View
         private void WindowZoomX_Closing(object sender, CancelEventArgs e)
         {
             // The hotkeys registered in Loaded are released and their atoms deleted.
-            var helper = new WindowInteropHelper(this);
-            foreach (int hotkey in new[] { hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight })
-            {
-                UnregisterHotKey(helper.Handle, hotkey);
-                GlobalDeleteAtom((ushort)hotkey);
-            }
+            WindowsHotKey.UnregisterHotKeys(new WindowInteropHelper(this).Handle, hotkeyEsc, hotkeyUp, hotkeyDown, hotkeyBackSpace, hotkeyEnter, hotkeySpace, hotkeyLeft, hotkeyRight);
             GC.Collect();
         }
 
@@ -288,7 +272,7 @@ namespace CymeTia.View
             var helper = new WindowInteropHelper(this);
             // The flag is added to the current extended style, so the other extended style bits
             // stay. The window is not activated when clicked.
-            SetWindowLong(helper.Handle, GWL_EXSTYLE, (IntPtr)(GetWindowLong(helper.Handle, GWL_EXSTYLE) | WS_EX_NOACTIVATE));//设置窗口样式
+            SetWindowLong(helper.Handle, GWL_EXSTYLE, (IntPtr)(WindowsApi.GetWindowLong(helper.Handle, GWL_EXSTYLE) | WS_EX_NOACTIVATE));//设置窗口样式
         }
         /// <summary>
         /// These are system-wide hotkeys while the window is open, with atoms used as their ids.

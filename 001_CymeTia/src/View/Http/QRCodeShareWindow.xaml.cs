@@ -21,7 +21,6 @@ using NAudio.Wave;
 using System.Windows.Threading;
 using Newtonsoft.Json.Linq;
 using System.Security.Cryptography;
-using System.Runtime.InteropServices;
 
 namespace CymeTia.View.Http
 {
@@ -37,13 +36,6 @@ namespace CymeTia.View.Http
         private int hotkeySpace;
         string qrCodeString = string.Empty;
         private MeetRecordInfo meetInfo= null;
-
-        [DllImport("user32.dll")]
-        private static extern bool UnregisterHotKey(IntPtr hWnd, int id);
-
-        [DllImport("kernel32.dll")]
-        private static extern ushort GlobalDeleteAtom(ushort nAtom);
-
         public QRCodeShareWindow()
         {
             InitializeComponent();
@@ -92,15 +84,7 @@ namespace CymeTia.View.Http
         {
             // The window handle is still valid here; the keys registered in Window_Loaded are
             // released and the atoms deleted, so they are free for the next window.
-            IntPtr handle = new WindowInteropHelper(this).Handle;
-            UnregisterHotKey(handle, hotkeyEsc);
-            UnregisterHotKey(handle, hotkeyBackSpace);
-            UnregisterHotKey(handle, hotkeyEnter);
-            UnregisterHotKey(handle, hotkeySpace);
-            GlobalDeleteAtom((ushort)hotkeyEsc);
-            GlobalDeleteAtom((ushort)hotkeyBackSpace);
-            GlobalDeleteAtom((ushort)hotkeyEnter);
-            GlobalDeleteAtom((ushort)hotkeySpace);
+            WindowsHotKey.UnregisterHotKeys(new WindowInteropHelper(this).Handle, hotkeyEsc, hotkeyBackSpace, hotkeyEnter, hotkeySpace);
         }
 
         private void RegisterHotKey()
