@@ -348,56 +348,59 @@ namespace CymeTia.ViewModel
                                     Thread thread = new Thread(delegate ()
                                     {
                                         //吧线程要做的事放这里  
-                                        this.ProgressBarVisibility = true;
-                                        this.ProgressBarValue = 0;
-                                        string dstPath = fbd.SelectedPath;
-                                        int selCount = this.MeetRecordInfoList.Where(p => p.bSelected == true).Count();
-                                        int detail = selCount > 0 ? 100 / selCount : 0;
-                                        for (int i = 0; i < this.MeetRecordInfoList.Count; i++)
                                         {
-                                            if (this.MeetRecordInfoList[i].bSelected)
+                                            this.ProgressBarVisibility = true;
+                                            this.ProgressBarValue = 0;
+                                            string dstPath = fbd.SelectedPath;
+                                            int selCount = this.MeetRecordInfoList.Where(p => p.bSelected == true).Count();
+                                            int detail = selCount > 0 ? 100 / selCount : 0;
+                                            for (int i = 0; i < this.MeetRecordInfoList.Count; i++)
                                             {
-                                                ObservableCollection<RecordFileInfo> fileInfoList = GetRecordFile(this.MeetRecordInfoList[i].meetId);
+                                                if (this.MeetRecordInfoList[i].bSelected)
+                                                {
+                                                    ObservableCollection<RecordFileInfo> fileInfoList = GetRecordFile(this.MeetRecordInfoList[i].meetId);
 
-                                                string tempPath = System.IO.Path.GetTempPath() + "elriria\\";
-                                                if (!Directory.Exists(tempPath))
-                                                {
-                                                    Directory.CreateDirectory(tempPath);
-                                                }
-                                                string strDir = tempPath + this.MeetRecordInfoList[i].meetId;
-                                                if (!Directory.Exists(strDir))
-                                                {
-                                                    Directory.CreateDirectory(strDir);
-                                                }
-                                                for (int j = 0; j < fileInfoList.Count; j++)
-                                                {
-                                                    string destPath = strDir + "\\" + Path.GetFileName(fileInfoList[j].filePath);
-                                                    if (File.Exists(fileInfoList[j].filePath))
+                                                    string tempPath = System.IO.Path.GetTempPath() + "elriria\\";
+                                                    if (!Directory.Exists(tempPath))
                                                     {
-                                                        File.Copy(fileInfoList[j].filePath, destPath, true);
+                                                        Directory.CreateDirectory(tempPath);
                                                     }
-                                                }
+                                                    string strDir = tempPath + this.MeetRecordInfoList[i].meetId;
+                                                    if (!Directory.Exists(strDir))
+                                                    {
+                                                        Directory.CreateDirectory(strDir);
+                                                    }
+                                                    for (int j = 0; j < fileInfoList.Count; j++)
+                                                    {
+                                                        string destPath = strDir + "\\" + Path.GetFileName(fileInfoList[j].filePath);
+                                                        // 文件已由 GetRecordFile 下载到本地缓存，从缓存复制
+                                                        if (File.Exists(fileInfoList[j].filePath))
+                                                        {
+                                                            File.Copy(fileInfoList[j].filePath, destPath, true);
+                                                        }
+                                                    }
 
-                                                string strTitle = this.MeetRecordInfoList[i].title;
-                                                strTitle = CommonFunction.ReplaceBadCharOfFileName(strTitle.Replace(':', '.'));
-                                                string zipTempPath = tempPath + strTitle + ".zip";
+                                                    string strTitle = this.MeetRecordInfoList[i].title;
+                                                    strTitle = CommonFunction.ReplaceBadCharOfFileName(strTitle.Replace(':', '.'));
+                                                    string zipTempPath = tempPath + strTitle + ".zip";
 
 
-                                                if (Directory.Exists(strDir))
-                                                {
-                                                    ZipHelper.ZipDir(strDir, zipTempPath, 5, CoolMainContent.zipPassword);
+                                                    if (Directory.Exists(strDir))
+                                                    {
+                                                        ZipHelper.ZipDir(strDir, zipTempPath, 5, CoolMainContent.zipPassword);
+                                                    }
+
                                                     System.IO.File.Copy(zipTempPath, dstPath + "\\" + strTitle + ".asgx", true);
                                                     System.IO.File.Delete(zipTempPath);
+                                                    CommonFunction.DeleteDir(strDir);
+
+                                                    this.ProgressBarValue += detail;
+                                                    Thread.Sleep(100);
                                                 }
-
-                                                CommonFunction.DeleteDir(strDir);
-
-                                                this.ProgressBarValue += detail;
-                                                Thread.Sleep(100);
                                             }
+                                            this.ProgressBarValue = 100;
+                                            this.ProgressBarVisibility = false;
                                         }
-                                        this.ProgressBarValue = 100;
-                                        this.ProgressBarVisibility = false;
                                     });
                                     thread.Start();
                                 }
