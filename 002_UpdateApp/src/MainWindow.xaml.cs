@@ -62,7 +62,7 @@ namespace UpdateApp
                         {
                             File.Delete(outPath);
                         }
-                        circleProgressBar.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() =>
+                        circleProgressBar.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
                         {
                             circleProgressBar.CurrentValue1 = 0.1;
                         }));
@@ -71,7 +71,7 @@ namespace UpdateApp
                         {
                             throw new WebException((Thread.CurrentThread.CurrentUICulture.Name.ToLower() == "zh-cn" ? "下载失败：" : "Download failed: ") + App.downLoadFilePath);
                         }
-                        circleProgressBar.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() =>
+                        circleProgressBar.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
                         {
                             circleProgressBar.CurrentValue1 = 0.2;
                         }));
@@ -79,7 +79,7 @@ namespace UpdateApp
                         //解压文件到具体位置
                         var fileArr = UnZip(outPath, downloadPath);
                         File.Delete(outPath);
-                        circleProgressBar.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() =>
+                        circleProgressBar.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
                         {
                             circleProgressBar.CurrentValue1 = 0.3;
                         }));
@@ -97,7 +97,7 @@ namespace UpdateApp
                                 File.Delete(fileArr[i]);
                             }
                             catch (Exception ex) { copyError = copyError ?? ex; }
-                            circleProgressBar.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() =>
+                            circleProgressBar.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
                             {
                                 circleProgressBar.CurrentValue1 += step;
                             }));
@@ -108,11 +108,11 @@ namespace UpdateApp
                         {
                             throw copyError;
                         }
-                        circleProgressBar.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() =>
+                        circleProgressBar.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
                         {
                             circleProgressBar.CurrentValue1 = 1;
                         }));
-                        System.Diagnostics.Process.Start(Environment.CurrentDirectory + "\\ElriRia.exe");
+                        Process.Start(Environment.CurrentDirectory + "\\ElriRia.exe");
                         Environment.Exit(0);
                     }
                 }
@@ -131,16 +131,16 @@ namespace UpdateApp
             try
             {
                 // 设置参数
-                outStream = new FileStream(path, System.IO.FileMode.Append, System.IO.FileAccess.Write, FileShare.ReadWrite);
+                outStream = new FileStream(path, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
                 HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
                 HttpWebResponse response = request.GetResponse() as HttpWebResponse;
                 Stream responseStream = response.GetResponseStream();
                 byte[] bArr = new byte[1024];
-                int size = responseStream.Read(bArr, 0, (int)bArr.Length);
+                int size = responseStream.Read(bArr, 0, bArr.Length);
                 while (size > 0)
                 {
                     outStream.Write(bArr, 0, size);
-                    size = responseStream.Read(bArr, 0, (int)bArr.Length);
+                    size = responseStream.Read(bArr, 0, bArr.Length);
                 }
                 outStream.Close();
                 responseStream.Close();
