@@ -249,7 +249,7 @@ namespace CymeTia.View
             hotkeyEsc = WindowsHotKey.GlobalAddAtom("ShotEsc");
             // These are system-wide hotkeys with no modifier: Esc, Up, Down, Backspace, Enter,
             // Space, Left and Right. While registered, these keys go to this window.
-            WindowsHotKey.RegisterHotKey(wih.Handle, hotkeyEsc, WindowsHotKey.KeyModifiers.None, 0x1B);
+            WindowsHotKey.RegisterHotKey(wih.Handle, hotkeyEsc, WindowsHotKey.KeyModifiers.None, WindowsHotKey.VirtualKeys.VK_ESCAPE);
 
             hotkeyUp = WindowsHotKey.GlobalAddAtom("ShotUp");
             WindowsHotKey.RegisterHotKey(wih.Handle, hotkeyUp, WindowsHotKey.KeyModifiers.None, 0x26);

@@ -178,7 +178,7 @@ namespace CymeTia.View
             switch (msg)
             {
                 // A button press closes the overlay, except on the listed models.
-                case 513://WM_LBUTTONDOWN：鼠标左键按下
+                case WindowsHotKey.WM_LBUTTONDOWN://鼠标左键按下
                 case 516://WM_RBUTTONDOWN: 右键按下
                 case 519://WM_MBUTTONDOWN: 滚轮按下
                     //以下型号点击鼠标不关闭追光
@@ -195,7 +195,7 @@ namespace CymeTia.View
                     }
 
                     break;
-                case 0x0312://WM_HOTKEY
+                case WindowsHotKey.WM_HOTKEY:
                     int sid = wParam.ToInt32();
                     // Only Backspace, Enter and Space close the overlay. Esc and the arrow keys
                     // are registered and marked handled, but do nothing here.

@@ -180,8 +180,8 @@ namespace CymeTia.View
             }
             switch (msg)
             {
-                case 0x0201: //WM_LBUTTONDOWN
-                case 0x0204: //WM_RBUTTONDOWN
+                case WindowsHotKey.WM_LBUTTONDOWN:
+                case WindowsHotKey.WM_RBUTTONDOWN:
                 case 0x0207: //WM_MBUTTONDOWN
                     //Pan&Zoom
                     if (CoolMainContent.DeviceModel != eDevicemodel.A9 && CoolMainContent.DeviceModel != eDevicemodel.A20C &&
@@ -194,7 +194,7 @@ namespace CymeTia.View
                         mainWin.SendDrawPenEnable(false);
                     }
                     break;
-                case 0x0312: //WM_HOTKEY
+                case WindowsHotKey.WM_HOTKEY:
                     int iHotValue = wParam.ToInt32();
                     // Esc is registered but not in this list, so it closes nothing. Like every
                     // other hotkey, it is still marked handled below.
@@ -281,7 +281,7 @@ namespace CymeTia.View
                 this.EllipseLaser.Visibility = Visibility.Visible;
                 // Touch positions are already relative to this window in WPF units, so no DPI
                 // ratio is applied. Only A32_2 follows touch.
-                TouchPoint tp = e.GetTouchPoint((UIElement)this);
+                TouchPoint tp = e.GetTouchPoint(this);
                 laserP = new Point(tp.Position.X, tp.Position.Y);
                 Canvas.SetLeft(this.EllipseLaser, (laserP.X - dLaserFactor));
                 Canvas.SetTop(this.EllipseLaser, (laserP.Y - dLaserFactor));

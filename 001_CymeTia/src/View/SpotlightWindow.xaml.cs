@@ -153,11 +153,10 @@ namespace CymeTia.View
             const int GWL_EXSTYLE = -20;
             // Keeps clicks on the overlay from taking focus from the window being presented.
             const int WS_EX_NOACTIVATE = 0x08000000;
-            int nIndex1 = GWL_EXSTYLE;
             // Added to the current extended style, which keeps WS_EX_LAYERED (AllowsTransparency)
             // and WS_EX_TOPMOST.
-            IntPtr dwNewLong = (IntPtr)(WindowsApi.GetWindowLong(hwnd, nIndex1) | WS_EX_NOACTIVATE);
-            WindowsApi.SetWindowLong(hwnd, nIndex1, dwNewLong);
+            IntPtr dwNewLong = (IntPtr)(WindowsApi.GetWindowLong(hwnd, GWL_EXSTYLE) | WS_EX_NOACTIVATE);
+            WindowsApi.SetWindowLong(hwnd, GWL_EXSTYLE, dwNewLong);
         }
 
         private void RegisterHotKey()

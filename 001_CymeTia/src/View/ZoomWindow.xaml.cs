@@ -112,7 +112,7 @@ namespace CymeTia.View
             gpOrgin.InterpolationMode = InterpolationMode.HighQualityBicubic;
             cImg = new Bitmap(dZoomSize, dZoomSize);
             cImg.SetResolution(96, 96);
-            rectEdge = new System.Drawing.Rectangle(0, 0, (int)cImg.Width, (int)cImg.Height);
+            rectEdge = new System.Drawing.Rectangle(0, 0, cImg.Width, cImg.Height);
             dest = new System.Drawing.Rectangle(0, 0, dZoomSize, dZoomSize);
             mPen = new System.Drawing.Pen(new SolidBrush(System.Drawing.Color.Gray), 2f);
             mousePos = new POINT();
@@ -284,7 +284,7 @@ namespace CymeTia.View
             HwndSource source = HwndSource.FromHwnd(helper.Handle);
             source.AddHook(WndProc);
             hotkeyEsc = WindowsHotKey.GlobalAddAtom("ZoomEsc");
-            WindowsHotKey.RegisterHotKey(helper.Handle, hotkeyEsc, WindowsHotKey.KeyModifiers.None, 0x1B);
+            WindowsHotKey.RegisterHotKey(helper.Handle, hotkeyEsc, WindowsHotKey.KeyModifiers.None, WindowsHotKey.VirtualKeys.VK_ESCAPE);
 
             hotkeyUp = WindowsHotKey.GlobalAddAtom("ZoomUp");
             WindowsHotKey.RegisterHotKey(helper.Handle, hotkeyUp, WindowsHotKey.KeyModifiers.None, 0x26);
@@ -319,8 +319,8 @@ namespace CymeTia.View
             switch (msg)
             {
                 case 0x0100://WM_KEYDOWN = 0x0100,
-                case 0x0201://WM_LBUTTONDOWN = 0x0201,
-                case 0x0204://WM_RBUTTONDOWN = 0x0204,
+                case WindowsHotKey.WM_LBUTTONDOWN:
+                case WindowsHotKey.WM_RBUTTONDOWN:
                 case 0x0207://WM_MBUTTONDOWN = 0x0207,
                     // For the models listed here, key presses and mouse clicks do not close the
                     // window. For every other model, any of them does.
@@ -332,7 +332,7 @@ namespace CymeTia.View
                     break;
                 // WM_HOTKEY: any registered hotkey closes the window. wParam is read but not used
                 // to tell the keys apart.
-                case 0x0312:
+                case WindowsHotKey.WM_HOTKEY:
                     var status = wParam.ToInt32();
                     {
                         CoolMainContent.screenModel = eScreenModel.None;
@@ -364,8 +364,8 @@ namespace CymeTia.View
             gpOrgin.Dispose();
             gpOrgin = Graphics.FromImage(bOrgin);
             cImg = new Bitmap(dZoomSize, dZoomSize);
-            rectEdge = new System.Drawing.Rectangle(0, 0, (int)cImg.Width, (int)cImg.Height);
-            dest = new System.Drawing.Rectangle(0, 0, (int)dZoomSize, (int)dZoomSize);
+            rectEdge = new System.Drawing.Rectangle(0, 0, cImg.Width, cImg.Height);
+            dest = new System.Drawing.Rectangle(0, 0, dZoomSize, dZoomSize);
             RefreshImg();
         }
 
@@ -386,8 +386,8 @@ namespace CymeTia.View
             gpOrgin.Dispose();
             gpOrgin = Graphics.FromImage(bOrgin);
             cImg = new Bitmap(dZoomSize, dZoomSize);
-            rectEdge = new System.Drawing.Rectangle(0, 0, (int)cImg.Width, (int)cImg.Height);
-            dest = new System.Drawing.Rectangle(0, 0, (int)dZoomSize, (int)dZoomSize);
+            rectEdge = new System.Drawing.Rectangle(0, 0, cImg.Width, cImg.Height);
+            dest = new System.Drawing.Rectangle(0, 0, dZoomSize, dZoomSize);
             RefreshImg();
         }
         public void RefreshImg()

@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using MyApplication = CymeTia.Common.APSla.CoolMainContent;
+using CoolMainContent = CymeTia.Common.APSla.CoolMainContent;
 
 
 namespace CymeTia.View.Http
@@ -315,7 +315,7 @@ namespace CymeTia.View.Http
                         }
                         if (Directory.Exists(localDir))
                         {
-                            ZipHelper.ZipDir(localDir, realSaveTempPath, 5, MyApplication.zipPassword);
+                            ZipHelper.ZipDir(localDir, realSaveTempPath, 5, CoolMainContent.zipPassword);
                             File.Copy(realSaveTempPath, outDirResult, true);
                             File.Delete(realSaveTempPath);
                         }
